@@ -1,0 +1,9 @@
+using Avalonia.Controls;
+
+namespace Ameko.Views.Controls;
+
+public partial class GitToolbox : UserControl {
+    public GitToolbox() {
+        InitializeComponent();
+    }
+}

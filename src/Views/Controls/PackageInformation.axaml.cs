@@ -1,0 +1,13 @@
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Markup.Xaml;
+
+namespace Ameko.Views.Controls;
+
+public partial class PackageInformation : UserControl
+{
+    public PackageInformation()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,56 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Diagnostics.CodeAnalysis;
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Input;
+using Avalonia.Markup.Xaml;
+using ReactiveUI;
+using ReactiveUI.Avalonia;
+using ReactiveUI.Primitives;
+using ReactiveUI.Primitives.Disposables;
+using Ameko.ViewModels.Dialogs;
+using Ameko.Views.Controls;
+
+namespace Ameko.Views.Dialogs;
+
+public partial class JumpDialog : ReactiveWindow<JumpDialogViewModel>
+{
+    [GeneratedCode("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "12.1.1.0")]
+    [ExcludeFromCodeCoverage]
+    public void InitializeComponent(bool loadXaml = true)
+    {
+        if (loadXaml) {
+            Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(this);
+        }
+        {
+            global::Avalonia.Controls.INameScope nameScope = this.FindNameScope();
+            TimeBox = nameScope?.Find<global::Ameko.Views.Controls.TimeTextBox>("TimeBox");
+        }
+    }
+    private void JumpDialog_OnKeyDown(object? sender, KeyEventArgs e)
+    {
+        switch (e.Key)
+        {
+            case Key.Escape:
+                Close();
+                break;
+            case Key.W when e.KeyModifiers.HasFlag(KeyModifiers.Control) ||
+                            e.KeyModifiers.HasFlag(KeyModifiers.Meta):
+                Close();
+                break;
+        }
+    }
+
+    private void OnActivated(MultipleDisposable disposables)
+    {
+        if (ViewModel is not { } viewModel)
+        {
+            return;
+        }
+
+        viewModel.ConfirmCommand
+            .Subscribe(Close)
+            .DisposeWith(disposables);
+    }
+}
