@@ -14,7 +14,7 @@ public class StartTests
     {
         var window = new MainWindow { ViewModel = new MainWindowViewModel() };
         window.Show();
-        Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+        Ui.Pump();
 
         var menu = window.GetLogicalDescendants().OfType<Menu>().Single();
         var file = menu.Items.OfType<MenuItem>().First();
@@ -22,6 +22,7 @@ public class StartTests
 
         var quit = file.Items.OfType<MenuItem>().Single(i => (string?)i.Header == I18N.Resources.Menu_Quit);
         quit.Command!.Execute(null);
+        Ui.Pump();
         Assert.False(window.IsVisible);
     }
 

@@ -1,16 +1,20 @@
+using Ameko.DataModels;
 using AssCS;
 
 namespace Ameko.Messages;
 
 /// <summary>
-/// Fields is stored exactly as passed and has no setter afterwards.
+/// Carries the confirmed settings and the fields they choose; neither has a setter afterwards.
 /// </summary>
 public class PasteOverDialogClosedMessage
 {
-    public PasteOverDialogClosedMessage(EventField fields)
+    public PasteOverDialogClosedMessage(AmekoSettings settings)
     {
-        Fields = fields;
+        Settings = settings;
+        Fields = settings.PasteOverFields;
     }
+
+    public AmekoSettings Settings { get; }
 
     public EventField Fields { get; }
 }

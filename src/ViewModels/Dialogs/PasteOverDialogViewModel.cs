@@ -12,18 +12,18 @@ using ReactiveUI.Primitives;
 namespace Ameko.ViewModels.Dialogs;
 
 public partial class PasteOverDialogViewModel : TestableContentDialogViewModel {
-	[Reactive] public bool IsAssContent { get; set; }
-	[Reactive] public bool Comment { get; set; }
-	[Reactive] public bool Layer { get; set; }
-	[Reactive] public bool StartTime { get; set; }
-	[Reactive] public bool EndTime { get; set; }
-	[Reactive] public bool Style { get; set; }
-	[Reactive] public bool Actor { get; set; }
-	[Reactive] public bool MarginLeft { get; set; }
-	[Reactive] public bool MarginRight { get; set; }
-	[Reactive] public bool MarginVertical { get; set; }
-	[Reactive] public bool Effect { get; set; }
-	[Reactive] public bool Text { get; set; }
+	[Reactive] public partial bool AreFieldsEnabled { get; set; }
+	[Reactive] public partial bool Comment { get; set; }
+	[Reactive] public partial bool Layer { get; set; }
+	[Reactive] public partial bool StartTime { get; set; }
+	[Reactive] public partial bool EndTime { get; set; }
+	[Reactive] public partial bool Style { get; set; }
+	[Reactive] public partial bool Actor { get; set; }
+	[Reactive] public partial bool MarginLeft { get; set; }
+	[Reactive] public partial bool MarginRight { get; set; }
+	[Reactive] public partial bool MarginVertical { get; set; }
+	[Reactive] public partial bool Effect { get; set; }
+	[Reactive] public partial bool Text { get; set; }
 
 	/// <summary>
 	/// Constructor solely for the purpose of xaml designer.
@@ -39,7 +39,7 @@ public partial class PasteOverDialogViewModel : TestableContentDialogViewModel {
 		ConfirmCommand = ReactiveCommand.Create(
 			() => new PasteOverDialogClosedMessage(
 				Settings.Copy() with {
-					PasteOverAss = IsAssContent,
+					PasteOverAss = AreFieldsEnabled,
 					PasteOverComment = Comment,
 					PasteOverLayer = Layer,
 					PasteOverStartTime = StartTime,
@@ -55,7 +55,7 @@ public partial class PasteOverDialogViewModel : TestableContentDialogViewModel {
 		);
 		SelectAllCommand = ReactiveCommand.Create(
 			() => {
-				IsAssContent = true;
+				AreFieldsEnabled = true;
 				Text = Comment = Layer = StartTime = EndTime = Style =
 					Actor = MarginLeft = MarginRight =
 						MarginVertical = Effect = true;
@@ -63,7 +63,7 @@ public partial class PasteOverDialogViewModel : TestableContentDialogViewModel {
 		);
 		SelectNoneCommand = ReactiveCommand.Create(
 			() => {
-				IsAssContent = false;
+				AreFieldsEnabled = false;
 				Text = Comment = Layer = StartTime = EndTime = Style =
 					Actor = MarginLeft = MarginRight =
 						MarginVertical = Effect = false;
@@ -73,7 +73,7 @@ public partial class PasteOverDialogViewModel : TestableContentDialogViewModel {
 		// field is cleared so the result is exactly this set.
 		SelectTimesCommand = ReactiveCommand.Create(
 			() => {
-				IsAssContent = StartTime = EndTime = true;
+				AreFieldsEnabled = StartTime = EndTime = true;
 				Text = Comment = Layer = Style = Actor = MarginLeft = MarginRight =
 					MarginVertical = Effect = false;
 			}
@@ -82,7 +82,7 @@ public partial class PasteOverDialogViewModel : TestableContentDialogViewModel {
 		// remaining fields are switched off.
 		SelectTextCommand = ReactiveCommand.Create(
 			() => {
-				IsAssContent = Text = true;
+				AreFieldsEnabled = Text = true;
 				Comment = Layer = StartTime = EndTime = Style =
 					Actor = MarginLeft = MarginRight =
 						MarginVertical = Effect = false;
@@ -91,7 +91,7 @@ public partial class PasteOverDialogViewModel : TestableContentDialogViewModel {
 
 		// The checkboxes start from the saved settings, so the dialog reopens with the user's last
 		// choice; this runs after the commands are created and before any can execute.
-		IsAssContent = Settings.PasteOverAss;
+		AreFieldsEnabled = Settings.PasteOverAss;
 		Comment = Settings.PasteOverComment;
 		Layer = Settings.PasteOverLayer;
 		StartTime = Settings.PasteOverStartTime;

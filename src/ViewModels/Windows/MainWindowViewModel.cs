@@ -1,25 +1,96 @@
+using System.Collections.ObjectModel;
+using System.IO.Abstractions;
 using System.Windows.Input;
+using Ameko.Messages;
+using Ameko.ViewModels.Controls;
+using Ameko.ViewModels.Dialogs;
+using AssCS;
+using Holo;
 using ReactiveUI;
 using ReactiveUI.Primitives;
 
 namespace Ameko.ViewModels.Windows;
 
 /// <summary>
-/// The main window's view model: the menu commands.
+/// The main window's view model: the open documents as tabs, and the menu commands.
 /// </summary>
 public partial class MainWindowViewModel : ReactiveObject {
-	/// <summary>
-	/// Raised when the user asks to quit; the window closes on it.
-	/// </summary>
+	public IFileSystem FileSystem { get; }
+	public ProjectProvider ProjectProvider { get; } = new();
+
+	/// <summary>One tab per open document.</summary>
+	public ObservableCollection<TabItemViewModel> Tabs { get; } = [];
+
+	[Reactive] public partial TabItemViewModel? SelectedTab { get; set; }
+
+	/// <summary>Raised when the user asks to quit; the window closes on it.</summary>
 	public Interaction<RxVoid, RxVoid> QuitInteraction { get; } = new();
 
-	public MainWindowViewModel() {
+	/// <summary>Asks for a subtitle file to open; gives its path, or null.</summary>
+	public Interaction<RxVoid, string?> OpenSubtitleDialog { get; } = new();
+
+	/// <summary>Asks where to save a subtitle, from a suggested file name; gives the path, or null.</summary>
+	public Interaction<string, string?> SaveSubtitleAsDialog { get; } = new();
+
+	/// <summary>Shows FileModifiedDialog; gives its message, or null when closed without one.</summary>
+	public Interaction<FileModifiedDialogViewModel, FileModifiedDialogClosedMessage?> ShowFileModifiedDialog { get; } = new();
+
+	public MainWindowViewModel() : this(new FileSystem()) { }
+
+	public MainWindowViewModel(IFileSystem fileSystem) {
+		FileSystem = fileSystem;
+		this.WhenAnyValue(x => x.SelectedTab)
+			.Subscribe(tab => ProjectProvider.Current.WorkingSpace = tab?.Workspace);
+
 		QuitCommand = ReactiveCommand.CreateFromTask(() => QuitInteraction.Handle(RxVoid.Default));
+		NewCommand = ReactiveCommand.Create(() => {
+			OpenWorkspace(new Workspace(Document.CreateDefault(), ProjectProvider.Current.NextWorkspaceId()));
+		});
+		OpenSubtitleCommand = ReactiveCommand.CreateFromTask(async () => {
+			if (await OpenSubtitleDialog.Handle(RxVoid.Default) is { } path) OpenSubtitle(path);
+		});
+		SaveSubtitleCommand = ReactiveCommand.CreateFromTask(async () => {
+			if (SelectedTab?.Workspace is { } ws) await Save(ws, ws.SavePath);
+		});
+		SaveSubtitleAsCommand = ReactiveCommand.CreateFromTask(async () => {
+			if (SelectedTab?.Workspace is { } ws) await Save(ws, null);
+		});
+	}
+
+	/// <summary>Opens the subtitle at <paramref name="path"/> in a new tab, or shows its tab.</summary>
+	public TabItemViewModel OpenSubtitle(string path) {
+		var open = Tabs.FirstOrDefault(t => t.Workspace.SavePath == path);
+		if (open is not null) return SelectedTab = open;
+		return OpenWorkspace(Workspace.Open(FileSystem, path, ProjectProvider.Current.NextWorkspaceId()));
+	}
+
+	/// <summary>Adds a tab for <paramref name="workspace"/> and shows it.</summary>
+	public TabItemViewModel OpenWorkspace(Workspace workspace) {
+		ProjectProvider.Current.AddWorkspace(workspace);
+		workspace.FileModifiedExternally += OnFileModified;
+		var tab = new TabItemViewModel(workspace, FileSystem);
+		Tabs.Add(tab);
+		return SelectedTab = tab;
+	}
+
+	private async Task Save(Workspace workspace, string? path) {
+		path ??= await SaveSubtitleAsDialog.Handle(workspace.SavePath is null ? workspace.DisplayTitle + ".ass" : Path.GetFileName(workspace.SavePath));
+		if (path is not null) workspace.Save(FileSystem, path);
+	}
+
+	private async void OnFileModified(Workspace workspace) {
+		var vm = new FileModifiedDialogViewModel(null, null, FileSystem, workspace.SavePath!);
+		var message = await ShowFileModifiedDialog.Handle(vm);
+		if (message?.Result == FileModifiedDialogClosedResult.SaveAs) await Save(workspace, null);
 	}
 
 	#region Commands
 
 	public ICommand QuitCommand { get; }
+	public ICommand NewCommand { get; }
+	public ICommand OpenSubtitleCommand { get; }
+	public ICommand SaveSubtitleCommand { get; }
+	public ICommand SaveSubtitleAsCommand { get; }
 
 	#endregion
 }

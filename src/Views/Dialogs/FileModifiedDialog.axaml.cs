@@ -1,4 +1,5 @@
-using System.Reactive.Disposables;
+using ReactiveUI.Primitives;
+using ReactiveUI.Primitives.Disposables;
 using Avalonia;
 using Avalonia.Input;
 using Ameko.Messages;
@@ -13,6 +14,7 @@ namespace Ameko.Views.Dialogs
 		public FileModifiedDialog()
 		{
 			InitializeComponent();
+			KeyDown += OnKeyDown;
 
 			this.WhenActivated(disposables => {
 				ViewModel?.IgnoreCommand.Subscribe(Close).DisposeWith(disposables);

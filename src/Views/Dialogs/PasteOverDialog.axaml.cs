@@ -3,6 +3,7 @@ using Ameko.ViewModels.Dialogs;
 using Avalonia.Controls;
 using Avalonia.Input;
 using Avalonia.Interactivity;
+using ReactiveUI;
 using ReactiveUI.Avalonia;
 using ReactiveUI.Primitives;
 using ReactiveUI.Primitives.Disposables;
@@ -11,6 +12,13 @@ namespace Ameko.Views.Dialogs;
 
 public partial class PasteOverDialog : ReactiveWindow<PasteOverDialogViewModel>
 {
+    public PasteOverDialog()
+    {
+        InitializeComponent();
+        KeyDown += HandleKeyDown;
+        this.WhenActivated(HandleActivation);
+    }
+
     private void HandleKeyDown(object? sender, KeyEventArgs e)
     {
         var key = e.Key;

@@ -1,4 +1,8 @@
+using Ameko.Messages;
 using Ameko.ViewModels.Windows;
+using Ameko.Views.Dialogs;
+using Avalonia.Platform.Storage;
+using Avalonia.Threading;
 using ReactiveUI;
 using ReactiveUI.Avalonia;
 using ReactiveUI.Primitives;
@@ -8,16 +12,49 @@ namespace Ameko.Views.Windows;
 
 public partial class MainWindow : ReactiveWindow<MainWindowViewModel>
 {
+    private static readonly FilePickerFileType AssFiles = new("ASS subtitles") { Patterns = ["*.ass"] };
+
     public MainWindow()
     {
         InitializeComponent();
 
         this.WhenActivated(disposables =>
         {
-            ViewModel?.QuitInteraction.RegisterHandler(context =>
+            if (ViewModel is not { } vm) return;
+
+            vm.QuitInteraction.RegisterHandler(context =>
             {
-                Close();
                 context.SetOutput(RxVoid.Default);
+                Dispatcher.UIThread.Post(Close);
+            }).DisposeWith(disposables);
+
+            vm.OpenSubtitleDialog.RegisterHandler(async context =>
+            {
+                var files = await StorageProvider.OpenFilePickerAsync(new FilePickerOpenOptions
+                {
+                    AllowMultiple = false,
+                    FileTypeFilter = [AssFiles],
+                });
+                context.SetOutput(files.Count > 0 ? files[0].TryGetLocalPath() : null);
+            }).DisposeWith(disposables);
+
+            vm.SaveSubtitleAsDialog.RegisterHandler(async context =>
+            {
+                var file = await StorageProvider.SaveFilePickerAsync(new FilePickerSaveOptions
+                {
+                    SuggestedFileName = context.Input,
+                    DefaultExtension = "ass",
+                    FileTypeChoices = [AssFiles],
+                });
+                context.SetOutput(file?.TryGetLocalPath());
+            }).DisposeWith(disposables);
+
+            vm.ShowFileModifiedDialog.RegisterHandler(async context =>
+            {
+                var message = await Dispatcher.UIThread.InvokeAsync(() =>
+                    new FileModifiedDialog { ViewModel = context.Input }
+                        .ShowDialog<FileModifiedDialogClosedMessage?>(this));
+                context.SetOutput(message);
             }).DisposeWith(disposables);
         });
     }

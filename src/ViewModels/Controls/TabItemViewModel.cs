@@ -1,0 +1,70 @@
+using System.IO.Abstractions;
+using System.Windows.Input;
+using Ameko.Messages;
+using Ameko.ViewModels.Dialogs;
+using AssCS;
+using Holo;
+using ReactiveUI;
+using ReactiveUI.Primitives;
+
+namespace Ameko.ViewModels.Controls;
+
+/// <summary>
+/// One tab of the main window: an open document and the commands of its events grid.
+/// </summary>
+public partial class TabItemViewModel : ReactiveObject {
+	public Workspace Workspace { get; }
+	public IFileSystem FileSystem { get; }
+
+	/// <summary>Puts text on the system clipboard.</summary>
+	public Interaction<string, RxVoid> CopyToClipboard { get; } = new();
+
+	/// <summary>Reads the text on the system clipboard.</summary>
+	public Interaction<RxVoid, string?> ReadClipboard { get; } = new();
+
+	/// <summary>Shows PasteOverDialog; gives its message, or null when it was closed without one.</summary>
+	public Interaction<PasteOverDialogViewModel, PasteOverDialogClosedMessage?> ShowPasteOverDialog { get; } = new();
+
+	public TabItemViewModel(Workspace workspace, IFileSystem fileSystem) {
+		Workspace = workspace;
+		FileSystem = fileSystem;
+
+		CopyEventsCommand = ReactiveCommand.CreateFromTask(async () => {
+			var lines = SelectedInDocumentOrder().Select(e => e.AsAss());
+			await CopyToClipboard.Handle(string.Join(Environment.NewLine, lines));
+		});
+		PasteOverCommand = ReactiveCommand.CreateFromTask(async () => {
+			var text = await ReadClipboard.Handle(RxVoid.Default);
+			if (string.IsNullOrEmpty(text)) return;
+			var message = await ShowPasteOverDialog.Handle(new PasteOverDialogViewModel(null, null, FileSystem));
+			if (message is not null) PasteOver(text, message);
+		});
+	}
+
+	/// <summary>
+	/// Replaces the chosen fields of the selected events with those of the events in
+	/// <paramref name="clipboardText"/>, in order, and remembers the choice. Text that holds no
+	/// event lines is pasted over the selected events' text, a line each.
+	/// </summary>
+	public void PasteOver(string clipboardText, PasteOverDialogClosedMessage message) {
+		message.Settings.Save(FileSystem);
+		var lines = clipboardText.Split('\n', StringSplitOptions.RemoveEmptyEntries).Select(l => l.TrimEnd('\r')).ToList();
+		var isAss = lines.All(l => l.StartsWith("Dialogue:") || l.StartsWith("Comment:"));
+		var copied = lines.Select(l => isAss ? Event.FromAss(0, l) : new Event(0) { Text = l }).ToList();
+		var fields = isAss ? message.Fields : message.Fields & EventField.Text;
+		var targets = SelectedInDocumentOrder();
+		for (var i = 0; i < targets.Count && i < copied.Count; i++)
+			targets[i].SetFields(fields, copied[i]);
+		if (targets.Count > 0 && copied.Count > 0) Workspace.Commit();
+	}
+
+	private List<Event> SelectedInDocumentOrder() =>
+		Workspace.Document.Events.Where(Workspace.SelectedEventCollection.Contains).ToList();
+
+	#region Commands
+
+	public ICommand CopyEventsCommand { get; }
+	public ICommand PasteOverCommand { get; }
+
+	#endregion
+}
