@@ -1,4 +1,6 @@
+using System.IO.Abstractions;
 using System.Windows.Input;
+using Holo.Scripting;
 using ReactiveUI;
 using ReactiveUI.Primitives;
 
@@ -13,13 +15,24 @@ public partial class MainWindowViewModel : ReactiveObject {
 	/// </summary>
 	public Interaction<RxVoid, RxVoid> QuitInteraction { get; } = new();
 
+	/// <summary>
+	/// Raised to show the package manager window for the given view model.
+	/// </summary>
+	public Interaction<PkgManWindowViewModel, RxVoid> ShowPackageManager { get; } = new();
+
 	public MainWindowViewModel() {
 		QuitCommand = ReactiveCommand.CreateFromTask(() => QuitInteraction.Handle(RxVoid.Default));
+		PackageManagerCommand = ReactiveCommand.CreateFromTask(async () => {
+			var vm = new PkgManWindowViewModel(new PackageManager(new FileSystem()));
+			await ShowPackageManager.Handle(vm);
+			await vm.RefreshCommand.Execute().ToTask();
+		});
 	}
 
 	#region Commands
 
 	public ICommand QuitCommand { get; }
+	public ICommand PackageManagerCommand { get; }
 
 	#endregion
 }

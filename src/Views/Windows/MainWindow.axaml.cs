@@ -19,6 +19,11 @@ public partial class MainWindow : ReactiveWindow<MainWindowViewModel>
                 Close();
                 context.SetOutput(RxVoid.Default);
             }).DisposeWith(disposables);
+            ViewModel?.ShowPackageManager.RegisterHandler(context =>
+            {
+                new PkgManWindow { DataContext = context.Input }.Show(this);
+                context.SetOutput(RxVoid.Default);
+            }).DisposeWith(disposables);
         });
     }
 }
