@@ -6,6 +6,7 @@ using Ameko.ViewModels.Controls;
 using Ameko.ViewModels.Dialogs;
 using AssCS;
 using Holo;
+using Holo.Scripting;
 using ReactiveUI;
 using ReactiveUI.Primitives;
 
@@ -35,6 +36,9 @@ public partial class MainWindowViewModel : ReactiveObject {
 	/// <summary>Shows FileModifiedDialog; gives its message, or null when closed without one.</summary>
 	public Interaction<FileModifiedDialogViewModel, FileModifiedDialogClosedMessage?> ShowFileModifiedDialog { get; } = new();
 
+	/// <summary>Raised to show the package manager window for the given view model.</summary>
+	public Interaction<PkgManWindowViewModel, RxVoid> ShowPackageManager { get; } = new();
+
 	public MainWindowViewModel() : this(new FileSystem()) { }
 
 	public MainWindowViewModel(IFileSystem fileSystem) {
@@ -54,6 +58,11 @@ public partial class MainWindowViewModel : ReactiveObject {
 		});
 		SaveSubtitleAsCommand = ReactiveCommand.CreateFromTask(async () => {
 			if (SelectedTab?.Workspace is { } ws) await Save(ws, null);
+		});
+		PackageManagerCommand = ReactiveCommand.CreateFromTask(async () => {
+			var vm = new PkgManWindowViewModel(new PackageManager(FileSystem));
+			await ShowPackageManager.Handle(vm);
+			await vm.RefreshCommand.Execute().ToTask();
 		});
 	}
 
@@ -91,6 +100,7 @@ public partial class MainWindowViewModel : ReactiveObject {
 	public ICommand OpenSubtitleCommand { get; }
 	public ICommand SaveSubtitleCommand { get; }
 	public ICommand SaveSubtitleAsCommand { get; }
+	public ICommand PackageManagerCommand { get; }
 
 	#endregion
 }

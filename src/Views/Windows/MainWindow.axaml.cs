@@ -56,6 +56,11 @@ public partial class MainWindow : ReactiveWindow<MainWindowViewModel>
                         .ShowDialog<FileModifiedDialogClosedMessage?>(this));
                 context.SetOutput(message);
             }).DisposeWith(disposables);
+            ViewModel?.ShowPackageManager.RegisterHandler(context =>
+            {
+                new PkgManWindow { DataContext = context.Input }.Show(this);
+                context.SetOutput(RxVoid.Default);
+            }).DisposeWith(disposables);
         });
     }
 }
