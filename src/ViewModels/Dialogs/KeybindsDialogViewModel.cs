@@ -3,14 +3,20 @@ using System.IO.Abstractions;
 using System.Windows.Input;
 using Ameko.DataModels;
 using Ameko.DataModels.Dialogs;
+using Holo.Configuration;
 using Microsoft.Extensions.Logging;
 using ReactiveUI;
 using ReactiveUI.Primitives;
 
 namespace Ameko.ViewModels.Dialogs;
 
+/// <summary>
+/// The keybinds dialog: the registered keybinds, edited in place; Save hands them to the registry.
+/// </summary>
 public partial class KeybindsDialogViewModel : TestableContentDialogViewModel {
 	public RangeObservableCollection<EditableKeybind> Keybinds { get; } = [];
+	public KeybindRegistrar Registrar { get; }
+	[Reactive] public partial EditableKeybind? SelectedKeybind { get; set; }
 
 	/// <summary>
 	/// Constructor solely for the purpose of xaml designer.
@@ -18,22 +24,24 @@ public partial class KeybindsDialogViewModel : TestableContentDialogViewModel {
 	[ExcludeFromCodeCoverage]
 	public KeybindsDialogViewModel() : this(null!, null!, null!) { }
 
-	public KeybindsDialogViewModel(ILoggerFactory? lf, AmekoSettings? ss, IFileSystem? fs) :
+	public KeybindsDialogViewModel(ILoggerFactory? lf, AmekoSettings? ss, IFileSystem? fs, KeybindRegistrar? registrar = null) :
 		base(lf, ss, fs) {
+		Registrar = registrar ?? new KeybindRegistrar(FileSystem);
+		Keybinds.AddRange(Registrar.Keybinds.Select(k => new EditableKeybind(k)));
 
-		// SelectedKeybind is dereferenced without a check, so this must only run while a keybind
-		// is selected.
-		DeleteCommand = ReactiveCommand.Create(
-			() => { SelectedKeybind!.Key = EditableKeybind.UnboundFormat; });
-		// Clearing marks every entry unbound rather than removing it, so the list keeps its rows
-		// and Reset can still restore defaults.
-		ClearCommand = ReactiveCommand.Create(() => {
-			foreach (EditableKeybind entry in Keybinds)
-				entry.Key = EditableKeybind.UnboundFormat;
+		// The row's keybind (the button's parameter), else the selected one, becomes unbound.
+		DeleteCommand = ReactiveCommand.Create<EditableKeybind?>(
+			k => { if ((k ?? SelectedKeybind) is { } entry) entry.Key = EditableKeybind.UnboundFormat; });
+		// Clearing the override puts the row's keybind back on its default key.
+		ClearCommand = ReactiveCommand.Create<EditableKeybind?>(k => {
+			if ((k ?? SelectedKeybind) is { } entry)
+				entry.Key = entry.DefaultKey;
 		});
 		ResetCommand = ReactiveCommand.Create(() => {
-			foreach (EditableKeybind entry in Keybinds)
+			foreach (EditableKeybind entry in Keybinds) {
 				entry.Key = entry.DefaultKey;
+				(entry.Context, entry.IsEnabled) = (entry.DefaultContext, true);
+			}
 		});
 		// Save runs before true is returned, so an exception from Save propagates through the
 		// command and no true result is emitted.
@@ -42,6 +50,12 @@ public partial class KeybindsDialogViewModel : TestableContentDialogViewModel {
 				return true;
 			}
 		);
+	}
+
+	/// <summary>Hands the edits to the registry, which saves them and updates the windows' shortcuts.</summary>
+	public void Save() {
+		foreach (var entry in Keybinds) entry.Apply();
+		Registrar.Save();
 	}
 
 	#region Commands

@@ -6,6 +6,7 @@ using Ameko.ViewModels.Controls;
 using Ameko.ViewModels.Dialogs;
 using AssCS;
 using Holo;
+using Holo.Configuration;
 using Holo.Scripting;
 using ReactiveUI;
 using ReactiveUI.Primitives;
@@ -39,6 +40,12 @@ public partial class MainWindowViewModel : ReactiveObject {
 	/// <summary>Raised to show the package manager window for the given view model.</summary>
 	public Interaction<PkgManWindowViewModel, RxVoid> ShowPackageManager { get; } = new();
 
+	/// <summary>Shows the keybinds dialog for the given view model.</summary>
+	public Interaction<KeybindsDialogViewModel, RxVoid> ShowKeybindsDialog { get; } = new();
+
+	/// <summary>The commands that keys run; the window's shortcuts follow it.</summary>
+	public KeybindRegistrar Keybinds { get; }
+
 	public MainWindowViewModel() : this(new FileSystem()) { }
 
 	public MainWindowViewModel(IFileSystem fileSystem) {
@@ -64,6 +71,21 @@ public partial class MainWindowViewModel : ReactiveObject {
 			await ShowPackageManager.Handle(vm);
 			await vm.RefreshCommand.Execute().ToTask();
 		});
+		KeybindsCommand = ReactiveCommand.CreateFromTask(async () => {
+			await ShowKeybindsDialog.Handle(new KeybindsDialogViewModel(null, null, FileSystem, Keybinds));
+		});
+
+		// One line per command: identifier, default key, context, command.
+		Keybinds = new KeybindRegistrar(fileSystem);
+		Keybinds.Register("ameko.file.new", "Ctrl+N", KeybindContext.Global, NewCommand);
+		Keybinds.Register("ameko.file.open", "Ctrl+O", KeybindContext.Global, OpenSubtitleCommand);
+		Keybinds.Register("ameko.file.save", "Ctrl+S", KeybindContext.Global, SaveSubtitleCommand);
+		Keybinds.Register("ameko.file.saveAs", "Ctrl+Shift+S", KeybindContext.Global, SaveSubtitleAsCommand);
+		Keybinds.Register("ameko.app.quit", "Ctrl+Q", KeybindContext.Global, QuitCommand);
+		Keybinds.Register("ameko.scripts.packageManager", null, KeybindContext.Global, PackageManagerCommand);
+		Keybinds.Register("ameko.app.keybinds", null, KeybindContext.Global, KeybindsCommand);
+		Keybinds.Register("ameko.event.copy", "Ctrl+C", KeybindContext.Grid, ForTab(t => t.CopyEventsCommand));
+		Keybinds.Register("ameko.event.pasteOver", "Ctrl+Shift+V", KeybindContext.Grid, ForTab(t => t.PasteOverCommand));
 	}
 
 	/// <summary>Opens the subtitle at <paramref name="path"/> in a new tab, or shows its tab.</summary>
@@ -81,6 +103,10 @@ public partial class MainWindowViewModel : ReactiveObject {
 		Tabs.Add(tab);
 		return SelectedTab = tab;
 	}
+
+	/// <summary>A command that runs the selected tab's command.</summary>
+	private ICommand ForTab(Func<TabItemViewModel, ICommand> command) =>
+		ReactiveCommand.Create(() => { if (SelectedTab is { } tab) command(tab).Execute(null); });
 
 	private async Task Save(Workspace workspace, string? path) {
 		path ??= await SaveSubtitleAsDialog.Handle(workspace.SavePath is null ? workspace.DisplayTitle + ".ass" : Path.GetFileName(workspace.SavePath));
@@ -101,6 +127,7 @@ public partial class MainWindowViewModel : ReactiveObject {
 	public ICommand SaveSubtitleCommand { get; }
 	public ICommand SaveSubtitleAsCommand { get; }
 	public ICommand PackageManagerCommand { get; }
+	public ICommand KeybindsCommand { get; }
 
 	#endregion
 }

@@ -1,7 +1,9 @@
 using Ameko.Messages;
 using Ameko.ViewModels.Windows;
 using Ameko.Views.Dialogs;
+using Avalonia.Input;
 using Avalonia.Platform.Storage;
+using Holo.Configuration;
 using Avalonia.Threading;
 using ReactiveUI;
 using ReactiveUI.Avalonia;
@@ -56,11 +58,38 @@ public partial class MainWindow : ReactiveWindow<MainWindowViewModel>
                         .ShowDialog<FileModifiedDialogClosedMessage?>(this));
                 context.SetOutput(message);
             }).DisposeWith(disposables);
+            vm.ShowKeybindsDialog.RegisterHandler(async context =>
+            {
+                await new KeybindsDialog { ViewModel = context.Input }.ShowDialog(this);
+                context.SetOutput(RxVoid.Default);
+            }).DisposeWith(disposables);
+
+            Action apply = () => ApplyKeybinds(vm.Keybinds);
+            apply();
+            vm.Keybinds.Changed += apply;
+            new ActionDisposable(() => vm.Keybinds.Changed -= apply).DisposeWith(disposables);
             ViewModel?.ShowPackageManager.RegisterHandler(context =>
             {
                 new PkgManWindow { DataContext = context.Input }.Show(this);
                 context.SetOutput(RxVoid.Default);
             }).DisposeWith(disposables);
         });
+    }
+
+    /// <summary>
+    /// Rebuilds the shortcuts from the registry: global keybinds on the window, grid ones on the
+    /// document tabs (so they work while the events grid has the focus).
+    /// </summary>
+    private void ApplyKeybinds(KeybindRegistrar registrar)
+    {
+        KeyBindings.Clear();
+        DocumentTabs.KeyBindings.Clear();
+        foreach (var k in registrar.Keybinds)
+        {
+            if (k.IsActiveIn(KeybindContext.Global))
+                KeyBindings.Add(new KeyBinding { Gesture = KeyGesture.Parse(k.Key!), Command = k.Command });
+            else if (k.IsActiveIn(KeybindContext.Grid))
+                DocumentTabs.KeyBindings.Add(new KeyBinding { Gesture = KeyGesture.Parse(k.Key!), Command = k.Command });
+        }
     }
 }
