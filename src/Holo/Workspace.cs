@@ -17,12 +17,17 @@ public partial class Workspace : ReactiveObject {
 		Document = document;
 		Id = id;
 		SavePath = savePath;
+		Knp = Knp.Read(document);
+		Knp.Changed += Commit;
 		SelectedEvent = document.Events.FirstOrDefault();
 		if (SelectedEvent is not null) SelectedEventCollection.Add(SelectedEvent);
 	}
 
 	public int Id { get; }
 	public Document Document { get; }
+
+	/// <summary>The document's table of terms, written into the file on save.</summary>
+	public Knp Knp { get; }
 
 	/// <summary>Path of the file the document was read from or saved to; null while never saved.</summary>
 	[Reactive] public partial string? SavePath { get; set; }
@@ -60,6 +65,7 @@ public partial class Workspace : ReactiveObject {
 
 	/// <summary>Writes the document to <paramref name="path"/>, which becomes its file.</summary>
 	public void Save(IFileSystem fs, string path) {
+		Knp.Write(Document);
 		var text = Document.ToAss();
 		_knownText = text;
 		fs.File.WriteAllText(path, text);

@@ -39,6 +39,10 @@ public partial class MainWindowViewModel : ReactiveObject {
 	/// <summary>Raised to show the package manager window for the given view model.</summary>
 	public Interaction<PkgManWindowViewModel, RxVoid> ShowPackageManager { get; } = new();
 
+	/// <summary>Raised to show the KNP window, and the playground window, for the given view model.</summary>
+	public Interaction<KnpWindowViewModel, RxVoid> ShowKnpWindow { get; } = new();
+	public Interaction<PlaygroundWindowViewModel, RxVoid> ShowPlayground { get; } = new();
+
 	public MainWindowViewModel() : this(new FileSystem()) { }
 
 	public MainWindowViewModel(IFileSystem fileSystem) {
@@ -64,6 +68,10 @@ public partial class MainWindowViewModel : ReactiveObject {
 			await ShowPackageManager.Handle(vm);
 			await vm.RefreshCommand.Execute().ToTask();
 		});
+		OpenKnpCommand = ReactiveCommand.CreateFromTask(async () => {
+			if (SelectedTab?.Workspace is { } ws) await ShowKnpWindow.Handle(new KnpWindowViewModel(ws));
+		});
+		PlaygroundCommand = ReactiveCommand.CreateFromTask(async () => { await ShowPlayground.Handle(new PlaygroundWindowViewModel()); });
 	}
 
 	/// <summary>Opens the subtitle at <paramref name="path"/> in a new tab, or shows its tab.</summary>
@@ -101,6 +109,8 @@ public partial class MainWindowViewModel : ReactiveObject {
 	public ICommand SaveSubtitleCommand { get; }
 	public ICommand SaveSubtitleAsCommand { get; }
 	public ICommand PackageManagerCommand { get; }
+	public ICommand OpenKnpCommand { get; }
+	public ICommand PlaygroundCommand { get; }
 
 	#endregion
 }

@@ -61,6 +61,16 @@ public partial class MainWindow : ReactiveWindow<MainWindowViewModel>
                 new PkgManWindow { DataContext = context.Input }.Show(this);
                 context.SetOutput(RxVoid.Default);
             }).DisposeWith(disposables);
+            vm.ShowKnpWindow.RegisterHandler(context =>
+            {
+                new KnpWindow { DataContext = context.Input }.Show(this);
+                context.SetOutput(RxVoid.Default);
+            }).DisposeWith(disposables);
+            vm.ShowPlayground.RegisterHandler(context =>
+            {
+                new PlaygroundWindow { DataContext = context.Input }.Show(this);
+                context.SetOutput(RxVoid.Default);
+            }).DisposeWith(disposables);
         });
     }
 }
