@@ -45,6 +45,9 @@ public partial class MainWindowViewModel : ReactiveObject {
 
 	/// <summary>The commands that keys run; the window's shortcuts follow it.</summary>
 	public KeybindRegistrar Keybinds { get; }
+	/// <summary>Raised to show the KNP window, and the playground window, for the given view model.</summary>
+	public Interaction<KnpWindowViewModel, RxVoid> ShowKnpWindow { get; } = new();
+	public Interaction<PlaygroundWindowViewModel, RxVoid> ShowPlayground { get; } = new();
 
 	public MainWindowViewModel() : this(new FileSystem()) { }
 
@@ -75,6 +78,11 @@ public partial class MainWindowViewModel : ReactiveObject {
 			await ShowKeybindsDialog.Handle(new KeybindsDialogViewModel(null, null, FileSystem, Keybinds));
 		});
 
+		OpenKnpCommand = ReactiveCommand.CreateFromTask(async () => {
+			if (SelectedTab?.Workspace is { } ws) await ShowKnpWindow.Handle(new KnpWindowViewModel(ws));
+		});
+		PlaygroundCommand = ReactiveCommand.CreateFromTask(async () => { await ShowPlayground.Handle(new PlaygroundWindowViewModel()); });
+
 		// One line per command: identifier, default key, context, command.
 		Keybinds = new KeybindRegistrar(fileSystem);
 		Keybinds.Register("ameko.file.new", "Ctrl+N", KeybindContext.Global, NewCommand);
@@ -86,6 +94,8 @@ public partial class MainWindowViewModel : ReactiveObject {
 		Keybinds.Register("ameko.app.keybinds", null, KeybindContext.Global, KeybindsCommand);
 		Keybinds.Register("ameko.event.copy", "Ctrl+C", KeybindContext.Grid, ForTab(t => t.CopyEventsCommand));
 		Keybinds.Register("ameko.event.pasteOver", "Ctrl+Shift+V", KeybindContext.Grid, ForTab(t => t.PasteOverCommand));
+		Keybinds.Register("ameko.subtitle.knp", null, KeybindContext.Global, OpenKnpCommand);
+		Keybinds.Register("ameko.scripts.playground", null, KeybindContext.Global, PlaygroundCommand);
 	}
 
 	/// <summary>Opens the subtitle at <paramref name="path"/> in a new tab, or shows its tab.</summary>
@@ -128,6 +138,8 @@ public partial class MainWindowViewModel : ReactiveObject {
 	public ICommand SaveSubtitleAsCommand { get; }
 	public ICommand PackageManagerCommand { get; }
 	public ICommand KeybindsCommand { get; }
+	public ICommand OpenKnpCommand { get; }
+	public ICommand PlaygroundCommand { get; }
 
 	#endregion
 }
