@@ -39,6 +39,12 @@ public partial class MainWindowViewModel : ReactiveObject {
 	/// <summary>Raised to show the package manager window for the given view model.</summary>
 	public Interaction<PkgManWindowViewModel, RxVoid> ShowPackageManager { get; } = new();
 
+	/// <summary>Shows the search dialog beside the window; it stays open between searches.</summary>
+	public Interaction<SearchDialogViewModel, RxVoid> ShowSearchDialog { get; } = new();
+	public Interaction<SelectDialogViewModel, EmptyMessage?> ShowSelectDialog { get; } = new();
+	public Interaction<SortDialogViewModel, EmptyMessage?> ShowSortDialog { get; } = new();
+	private SearchDialogViewModel? _search;
+
 	public MainWindowViewModel() : this(new FileSystem()) { }
 
 	public MainWindowViewModel(IFileSystem fileSystem) {
@@ -64,6 +70,12 @@ public partial class MainWindowViewModel : ReactiveObject {
 			await ShowPackageManager.Handle(vm);
 			await vm.RefreshCommand.Execute().ToTask();
 		});
+		SearchCommand = ReactiveCommand.CreateFromTask(() =>
+			ShowSearchDialog.Handle(_search ??= new SearchDialogViewModel(null, null, FileSystem, ProjectProvider)));
+		SelectLinesCommand = ReactiveCommand.CreateFromTask(() =>
+			ShowSelectDialog.Handle(new SelectDialogViewModel(null, null, FileSystem, ProjectProvider)));
+		SortLinesCommand = ReactiveCommand.CreateFromTask(() =>
+			ShowSortDialog.Handle(new SortDialogViewModel(null, null, FileSystem, ProjectProvider)));
 	}
 
 	/// <summary>Opens the subtitle at <paramref name="path"/> in a new tab, or shows its tab.</summary>
@@ -101,6 +113,9 @@ public partial class MainWindowViewModel : ReactiveObject {
 	public ICommand SaveSubtitleCommand { get; }
 	public ICommand SaveSubtitleAsCommand { get; }
 	public ICommand PackageManagerCommand { get; }
+	public ICommand SearchCommand { get; }
+	public ICommand SelectLinesCommand { get; }
+	public ICommand SortLinesCommand { get; }
 
 	#endregion
 }

@@ -1,5 +1,6 @@
 using Avalonia.Controls;
 using Avalonia.Input;
+using ReactiveUI;
 using ReactiveUI.Avalonia;
 using Ameko.I18N;
 using Ameko.ViewModels.Dialogs;
@@ -13,6 +14,9 @@ public partial class SearchDialog : ReactiveWindow<SearchDialogViewModel>
     public SearchDialog()
     {
         InitializeComponent();
+        KeyDown += SearchDialog_KeyDown;
+        GotFocus += SearchDialog_GotFocus;
+        this.WhenActivated(HandleActivation);
     }
 
     private void SearchDialog_KeyDown(object? sender, KeyEventArgs e)

@@ -1,6 +1,7 @@
 using Avalonia.Controls;
 using Avalonia.Input;
 using Ameko.ViewModels.Dialogs;
+using ReactiveUI;
 using ReactiveUI.Avalonia;
 using ReactiveUI.Primitives;
 using ReactiveUI.Primitives.Disposables;
@@ -9,6 +10,13 @@ namespace Ameko.Views.Dialogs;
 
 public partial class SelectDialog : ReactiveWindow<SelectDialogViewModel>
 {
+    public SelectDialog()
+    {
+        InitializeComponent();
+        KeyDown += OnKeyDown;
+        this.WhenActivated(OnActivated);
+    }
+
     private void OnKeyDown(object? sender, KeyEventArgs e)
     {
         if (e.Key == Key.Escape

@@ -1,5 +1,6 @@
 using Ameko.Messages;
 using Ameko.ViewModels.Dialogs;
+using ReactiveUI;
 using ReactiveUI.Avalonia;
 using ReactiveUI.Primitives;
 using ReactiveUI.Primitives.Disposables;
@@ -15,6 +16,8 @@ public partial class SortDialog : ReactiveWindow<SortDialogViewModel>
     public SortDialog()
     {
         InitializeComponent();
+        KeyDown += OnKeyDown;
+        this.WhenActivated(OnSetupReactions);
     }
 
     private void OnKeyDown(object? sender, Avalonia.Input.KeyEventArgs e)

@@ -14,6 +14,8 @@ public partial class MainWindow : ReactiveWindow<MainWindowViewModel>
 {
     private static readonly FilePickerFileType AssFiles = new("ASS subtitles") { Patterns = ["*.ass"] };
 
+    private SearchDialog? _searchDialog;
+
     public MainWindow()
     {
         InitializeComponent();
@@ -61,6 +63,24 @@ public partial class MainWindow : ReactiveWindow<MainWindowViewModel>
                 new PkgManWindow { DataContext = context.Input }.Show(this);
                 context.SetOutput(RxVoid.Default);
             }).DisposeWith(disposables);
+
+            vm.ShowSearchDialog.RegisterHandler(context =>
+            {
+                if (_searchDialog is null)
+                {
+                    _searchDialog = new SearchDialog { ViewModel = context.Input };
+                    _searchDialog.Closed += (_, _) => _searchDialog = null;
+                    _searchDialog.Show(this);
+                }
+                _searchDialog.Activate();
+                context.SetOutput(RxVoid.Default);
+            }).DisposeWith(disposables);
+            vm.ShowSelectDialog.RegisterHandler(async context =>
+                context.SetOutput(await new SelectDialog { ViewModel = context.Input }.ShowDialog<EmptyMessage?>(this)))
+                .DisposeWith(disposables);
+            vm.ShowSortDialog.RegisterHandler(async context =>
+                context.SetOutput(await new SortDialog { ViewModel = context.Input }.ShowDialog<EmptyMessage?>(this)))
+                .DisposeWith(disposables);
         });
     }
 }
