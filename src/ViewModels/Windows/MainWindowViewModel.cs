@@ -48,6 +48,11 @@ public partial class MainWindowViewModel : ReactiveObject {
 	/// <summary>Raised to show the KNP window, and the playground window, for the given view model.</summary>
 	public Interaction<KnpWindowViewModel, RxVoid> ShowKnpWindow { get; } = new();
 	public Interaction<PlaygroundWindowViewModel, RxVoid> ShowPlayground { get; } = new();
+	/// <summary>Shows the search dialog beside the window; it stays open between searches.</summary>
+	public Interaction<SearchDialogViewModel, RxVoid> ShowSearchDialog { get; } = new();
+	public Interaction<SelectDialogViewModel, EmptyMessage?> ShowSelectDialog { get; } = new();
+	public Interaction<SortDialogViewModel, EmptyMessage?> ShowSortDialog { get; } = new();
+	private SearchDialogViewModel? _search;
 
 	public MainWindowViewModel() : this(new FileSystem()) { }
 
@@ -83,6 +88,13 @@ public partial class MainWindowViewModel : ReactiveObject {
 		});
 		PlaygroundCommand = ReactiveCommand.CreateFromTask(async () => { await ShowPlayground.Handle(new PlaygroundWindowViewModel()); });
 
+		SearchCommand = ReactiveCommand.CreateFromTask(() =>
+			ShowSearchDialog.Handle(_search ??= new SearchDialogViewModel(null, null, FileSystem, ProjectProvider)));
+		SelectLinesCommand = ReactiveCommand.CreateFromTask(() =>
+			ShowSelectDialog.Handle(new SelectDialogViewModel(null, null, FileSystem, ProjectProvider)));
+		SortLinesCommand = ReactiveCommand.CreateFromTask(() =>
+			ShowSortDialog.Handle(new SortDialogViewModel(null, null, FileSystem, ProjectProvider)));
+
 		// One line per command: identifier, default key, context, command.
 		Keybinds = new KeybindRegistrar(fileSystem);
 		Keybinds.Register("ameko.file.new", "Ctrl+N", KeybindContext.Global, NewCommand);
@@ -96,6 +108,9 @@ public partial class MainWindowViewModel : ReactiveObject {
 		Keybinds.Register("ameko.event.pasteOver", "Ctrl+Shift+V", KeybindContext.Grid, ForTab(t => t.PasteOverCommand));
 		Keybinds.Register("ameko.subtitle.knp", null, KeybindContext.Global, OpenKnpCommand);
 		Keybinds.Register("ameko.scripts.playground", null, KeybindContext.Global, PlaygroundCommand);
+		Keybinds.Register("ameko.edit.search", "Ctrl+F", KeybindContext.Global, SearchCommand);
+		Keybinds.Register("ameko.edit.selectLines", null, KeybindContext.Global, SelectLinesCommand);
+		Keybinds.Register("ameko.subtitle.sortLines", null, KeybindContext.Global, SortLinesCommand);
 	}
 
 	/// <summary>Opens the subtitle at <paramref name="path"/> in a new tab, or shows its tab.</summary>
@@ -140,6 +155,9 @@ public partial class MainWindowViewModel : ReactiveObject {
 	public ICommand KeybindsCommand { get; }
 	public ICommand OpenKnpCommand { get; }
 	public ICommand PlaygroundCommand { get; }
+	public ICommand SearchCommand { get; }
+	public ICommand SelectLinesCommand { get; }
+	public ICommand SortLinesCommand { get; }
 
 	#endregion
 }
