@@ -25,6 +25,9 @@ public partial class TabItemViewModel : ReactiveObject {
 	/// <summary>Shows PasteOverDialog; gives its message, or null when it was closed without one.</summary>
 	public Interaction<PasteOverDialogViewModel, PasteOverDialogClosedMessage?> ShowPasteOverDialog { get; } = new();
 
+	/// <summary>Shows StyleEditorDialog; gives its message, or null when it was closed without one.</summary>
+	public Interaction<StyleEditorDialogViewModel, StyleEditorDialogClosedMessage?> ShowStyleEditorDialog { get; } = new();
+
 	public TabItemViewModel(Workspace workspace, IFileSystem fileSystem) {
 		Workspace = workspace;
 		FileSystem = fileSystem;
@@ -39,6 +42,22 @@ public partial class TabItemViewModel : ReactiveObject {
 			var message = await ShowPasteOverDialog.Handle(new PasteOverDialogViewModel(null, null, FileSystem));
 			if (message is not null) PasteOver(text, message);
 		});
+		EditStyleCommand = ReactiveCommand.CreateFromTask(async () => {
+			var doc = Workspace.Document;
+			if (doc.Styles.FirstOrDefault(s => s.Name == Workspace.SelectedEvent?.Style) is not { } style) return;
+			var message = await ShowStyleEditorDialog.Handle(new StyleEditorDialogViewModel(null, null, FileSystem, style, doc));
+			if (message is not null) ReplaceStyle(style, message.Style);
+		});
+	}
+
+	/// <summary>
+	/// Puts <paramref name="edited"/> in the place of <paramref name="style"/>; the events that used
+	/// the style follow its new name.
+	/// </summary>
+	public void ReplaceStyle(Style style, Style edited) {
+		foreach (var e in Workspace.Document.Events.Where(e => e.Style == style.Name)) e.Style = edited.Name;
+		Workspace.Document.Styles[Workspace.Document.Styles.IndexOf(style)] = edited;
+		Workspace.Commit();
 	}
 
 	/// <summary>
@@ -65,6 +84,7 @@ public partial class TabItemViewModel : ReactiveObject {
 
 	public ICommand CopyEventsCommand { get; }
 	public ICommand PasteOverCommand { get; }
+	public ICommand EditStyleCommand { get; }
 
 	#endregion
 }

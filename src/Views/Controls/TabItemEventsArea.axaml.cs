@@ -65,6 +65,13 @@ public partial class TabItemEventsArea : ReactiveUserControl<TabItemViewModel>
                 var owner = TopLevel.GetTopLevel(this) as Window;
                 context.SetOutput(await dialog.ShowDialog<PasteOverDialogClosedMessage?>(owner!));
             }).DisposeWith(disposables);
+
+            vm.ShowStyleEditorDialog.RegisterHandler(async context =>
+            {
+                var dialog = new StyleEditorDialog { ViewModel = context.Input };
+                var owner = TopLevel.GetTopLevel(this) as Window;
+                context.SetOutput(await dialog.ShowDialog<StyleEditorDialogClosedMessage?>(owner!));
+            }).DisposeWith(disposables);
         });
     }
 

@@ -11,6 +11,13 @@ namespace Ameko.Views.Dialogs;
 
 public partial class ColorDialog : ReactiveWindow<ColorDialogViewModel>
 {
+    public ColorDialog()
+    {
+        InitializeComponent();
+        KeyDown += OnKeyDown;
+        this.WhenActivated(HandleActivation);
+    }
+
     private void OnKeyDown(object? sender, KeyEventArgs e)
     {
         if (e.Key == Key.Escape || (e.Key == Key.W && 

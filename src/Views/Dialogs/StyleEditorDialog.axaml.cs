@@ -15,13 +15,40 @@ using Avalonia.Platform;
 using Avalonia.Styling;
 using ReactiveUI;
 using ReactiveUI.Avalonia;
-using System.Reactive;
+using Ameko.Converters;
+using Ameko.Messages;
+using Avalonia.Controls.Presenters;
+using Avalonia.Controls.Templates;
+using ReactiveUI.Primitives;
+using ReactiveUI.Primitives.Disposables;
 
 /// <summary>
 /// A dialog that lets the user edit a particular ASS style.
 /// </summary>
 public partial class StyleEditorDialog : ReactiveWindow<StyleEditorDialogViewModel>
 {
+    public StyleEditorDialog()
+    {
+        InitializeComponent();
+        this.WhenActivated(HandleActivation);
+    }
+
+    private void HandleActivation(MultipleDisposable disposables)
+    {
+        if (ViewModel is not { } vm)
+            return;
+
+        vm.SaveCommand
+            .Subscribe(Close)
+            .DisposeWith(disposables);
+
+        vm.ShowColorDialog.RegisterHandler(async context =>
+        {
+            var dialog = new ColorDialog { ViewModel = context.Input };
+            context.SetOutput(await dialog.ShowDialog<ColorDialogClosedMessage?>(this));
+        }).DisposeWith(disposables);
+    }
+
     /// <summary>
     /// Builds the whole window in code. The converters must be added to Resources before any
     /// Create*Section call, because the colour, alignment and border-style helpers read them by key
@@ -38,14 +65,7 @@ public partial class StyleEditorDialog : ReactiveWindow<StyleEditorDialogViewMod
         Icon = new WindowIcon(AssetLoader.Open(new Uri("avares://Ameko/Assets/Ameko-Simplified-BG-64.ico")));
         Title = StyleEditor.StyleEditor_WindowTitle;
 
-        Resources.Add("ColorConverter", BuildColorConverter());
-        Resources.Add("AlignmentConverter", BuildAlignmentConverter());
-        Resources.Add("BoxConverter", BuildBoxConverter());
-        Resources.Add("BorderConverter", BuildBorderConverter());
-
-        var sectionStyle = new Style(x => x.OfType<HeaderedContentControl>());
-        sectionStyle.Setters.Add(new Setter(TemplatedControl.TemplateProperty, BuildHeaderedContentTemplate()));
-        Styles.Add(sectionStyle);
+        InitializeResources();
 
         var root = new StackPanel { Margin = new Thickness(5) };
         root.Children.Add(CreateBasicInfoSection());
@@ -67,6 +87,63 @@ public partial class StyleEditorDialog : ReactiveWindow<StyleEditorDialogViewMod
         root.Children.Add(saveButton);
 
         Content = root;
+    }
+
+    /// <summary>
+    /// Registers the converters as keyed window resources. They must exist before the XAML
+    /// resolves them by key, and the header template below looks up "BorderConverter" by name.
+    /// </summary>
+    private void InitializeResources() {
+        Resources["ColorConverter"] = new StyleColorConverter();
+        Resources["AlignmentConverter"] = new StyleAlignmentConverter();
+        Resources["BoxConverter"] = new StyleBorderBoxConverter();
+        Resources["BorderConverter"] = new HccBorderConverter();
+
+        // Replaces the template of every HeaderedContentControl inside this window, giving
+        // each one a bold header over a bordered content area.
+        Styles.Add(new Style(x => x.OfType<HeaderedContentControl>()) {
+            Setters = {
+                new Setter(TemplatedControl.TemplateProperty,
+                    new FuncControlTemplate<HeaderedContentControl>(BuildHeaderedContentTemplate))
+            }
+        });
+    }
+
+    /// <summary>
+    /// A fresh visual tree is built for each templated control, so no presenters are shared
+    /// between sections.
+    /// </summary>
+    private static Control BuildHeaderedContentTemplate(HeaderedContentControl control, INameScope scope) {
+        var header = new ContentPresenter {
+            FontWeight = FontWeight.Bold,
+            Margin = new Thickness(0, 10, 0, 2)
+        };
+        header.Bind(ContentPresenter.ContentProperty, new TemplateBinding(HeaderedContentControl.HeaderProperty));
+
+        var content = new ContentPresenter {
+            Padding = new Thickness(5)
+        };
+        content.Bind(ContentPresenter.ContentProperty, new TemplateBinding(ContentControl.ContentProperty));
+
+        var contentBorder = new Border {
+            BorderThickness = new Thickness(2),
+            CornerRadius = new CornerRadius(5),
+            Child = content
+        };
+        // The border brush follows the control's Foreground through BorderConverter. If the
+        // resource lookup fails, the `as` cast yields null and the binding applies no
+        // conversion.
+        contentBorder.Bind(Border.BorderBrushProperty, new TemplateBinding(TemplatedControl.ForegroundProperty) {
+            Converter = control.FindResource("BorderConverter") as IValueConverter
+        });
+
+        var panel = new StackPanel();
+        panel.Children.Add(header);
+        panel.Children.Add(contentBorder);
+
+        return new Border {
+            Child = panel
+        };
     }
 
     private static HeaderedContentControl CreateBasicInfoSection()
@@ -459,8 +536,7 @@ public partial class StyleEditorDialog : ReactiveWindow<StyleEditorDialogViewMod
             Content = content,
         };
         ToolTip.SetTip(button, toolTip);
-        // TwoWay lets the checked button write its parameter back through BoxConverter. This
-        // dialog also registers a BorderConverter that nothing here uses.
+        // TwoWay lets the checked button write its parameter back through BoxConverter.
         button.Bind(ToggleButton.IsCheckedProperty, new Binding("EditStyle.BorderStyle")
         {
             Converter = (IValueConverter)Resources["BoxConverter"]!,
