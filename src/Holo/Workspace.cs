@@ -98,8 +98,9 @@ public partial class Workspace : ReactiveObject {
 		try {
 			_watcher = fs.FileSystemWatcher.New(dir, Path.GetFileName(SavePath!));
 			_watcher.NotifyFilter = NotifyFilters.LastWrite | NotifyFilters.Size | NotifyFilters.FileName;
-			_watcher.Changed += (_, _) => CheckForExternalChange(fs);
-			_watcher.Renamed += (_, _) => CheckForExternalChange(fs);
+			// The file is read once the writer is done with it, so a write seen half done is not a change.
+			_watcher.Changed += (_, _) => Task.Delay(250).ContinueWith(_ => CheckForExternalChange(fs));
+			_watcher.Renamed += (_, _) => Task.Delay(250).ContinueWith(_ => CheckForExternalChange(fs));
 			_watcher.EnableRaisingEvents = true;
 		}
 		catch (Exception e) when (e is NotImplementedException or ArgumentException or IOException) {

@@ -106,6 +106,7 @@ public partial class MainWindowViewModel : ReactiveObject {
 		Keybinds.Register("ameko.app.keybinds", null, KeybindContext.Global, KeybindsCommand);
 		Keybinds.Register("ameko.event.copy", "Ctrl+C", KeybindContext.Grid, ForTab(t => t.CopyEventsCommand));
 		Keybinds.Register("ameko.event.pasteOver", "Ctrl+Shift+V", KeybindContext.Grid, ForTab(t => t.PasteOverCommand));
+		Keybinds.Register("ameko.event.editStyle", null, KeybindContext.Grid, ForTab(t => t.EditStyleCommand));
 		Keybinds.Register("ameko.subtitle.knp", null, KeybindContext.Global, OpenKnpCommand);
 		Keybinds.Register("ameko.scripts.playground", null, KeybindContext.Global, PlaygroundCommand);
 		Keybinds.Register("ameko.edit.search", "Ctrl+F", KeybindContext.Global, SearchCommand);
