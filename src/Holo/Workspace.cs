@@ -62,7 +62,9 @@ public partial class Workspace : ReactiveObject {
 	public void Save(IFileSystem fs, string path) {
 		var text = Document.ToAss();
 		_knownText = text;
+		if (_watcher is not null) _watcher.EnableRaisingEvents = false; // our own write is no outside change
 		fs.File.WriteAllText(path, text);
+		if (_watcher is not null) _watcher.EnableRaisingEvents = true;
 		var moved = path != SavePath;
 		SavePath = path;
 		IsSaved = true;

@@ -25,9 +25,19 @@ public partial class TabItemViewModel : ReactiveObject {
 	/// <summary>Shows PasteOverDialog; gives its message, or null when it was closed without one.</summary>
 	public Interaction<PasteOverDialogViewModel, PasteOverDialogClosedMessage?> ShowPasteOverDialog { get; } = new();
 
+	/// <summary>The reference document attached to this tab; null when none is.</summary>
+	[Reactive] public partial Document? Reference { get; set; }
+
+	/// <summary>The reference's lines that overlap the selected event's time.</summary>
+	[ObservableAsProperty] public partial string? ReferenceText { get; }
+
 	public TabItemViewModel(Workspace workspace, IFileSystem fileSystem) {
 		Workspace = workspace;
 		FileSystem = fileSystem;
+		_referenceTextHelper = this.WhenAnyValue(x => x.Reference, x => x.Workspace.SelectedEvent, (r, e) => r is null || e is null ? "" :
+				string.Join(Environment.NewLine, r.Events.Where(x => !x.IsComment && x.Start.TotalMilliseconds < e.End.TotalMilliseconds
+					&& x.End.TotalMilliseconds > e.Start.TotalMilliseconds).Select(x => x.Text)))
+			.ToProperty(this, x => x.ReferenceText);
 
 		CopyEventsCommand = ReactiveCommand.CreateFromTask(async () => {
 			var lines = SelectedInDocumentOrder().Select(e => e.AsAss());
@@ -57,6 +67,9 @@ public partial class TabItemViewModel : ReactiveObject {
 			targets[i].SetFields(fields, copied[i]);
 		if (targets.Count > 0 && copied.Count > 0) Workspace.Commit();
 	}
+
+	/// <summary>Makes the saved document at <paramref name="path"/> this tab's reference.</summary>
+	public void AttachReference(string path) => Reference = Document.Parse(FileSystem.File.ReadAllText(path));
 
 	private List<Event> SelectedInDocumentOrder() =>
 		Workspace.Document.Events.Where(Workspace.SelectedEventCollection.Contains).ToList();

@@ -1,11 +1,13 @@
 using System.Collections.ObjectModel;
 using System.IO.Abstractions;
 using System.Windows.Input;
+using Ameko.I18N;
 using Ameko.Messages;
 using Ameko.ViewModels.Controls;
 using Ameko.ViewModels.Dialogs;
 using AssCS;
 using Holo;
+using Holo.Models;
 using Holo.Scripting;
 using ReactiveUI;
 using ReactiveUI.Primitives;
@@ -39,6 +41,21 @@ public partial class MainWindowViewModel : ReactiveObject {
 	/// <summary>Raised to show the package manager window for the given view model.</summary>
 	public Interaction<PkgManWindowViewModel, RxVoid> ShowPackageManager { get; } = new();
 
+	/// <summary>Asks for a project file to open; gives its path, or null.</summary>
+	public Interaction<RxVoid, string?> OpenProjectDialog { get; } = new();
+
+	/// <summary>Asks where to save the project; gives the path, or null.</summary>
+	public Interaction<RxVoid, string?> SaveProjectDialog { get; } = new();
+
+	/// <summary>Shows SelectFolderDialog; gives its message, or null when closed without one.</summary>
+	public Interaction<SelectFolderDialogViewModel, SelectFolderMessage?> ShowSelectFolderDialog { get; } = new();
+
+	/// <summary>Asks for a name, under a title and from a first text; gives the name, or null.</summary>
+	public Interaction<(string Title, string Text), string?> ShowInputDialog { get; } = new();
+
+	/// <summary>The project explorer's git tab.</summary>
+	public GitToolboxViewModel GitToolboxViewModel { get; }
+
 	public MainWindowViewModel() : this(new FileSystem()) { }
 
 	public MainWindowViewModel(IFileSystem fileSystem) {
@@ -59,6 +76,33 @@ public partial class MainWindowViewModel : ReactiveObject {
 		SaveSubtitleAsCommand = ReactiveCommand.CreateFromTask(async () => {
 			if (SelectedTab?.Workspace is { } ws) await Save(ws, null);
 		});
+		GitToolboxViewModel = new GitToolboxViewModel(ProjectProvider);
+		OpenProjectCommand = ReactiveCommand.CreateFromTask(async () => {
+			if (await OpenProjectDialog.Handle(RxVoid.Default) is { } path) SetProject(Project.Load(FileSystem, path));
+		});
+		SaveProjectCommand = ReactiveCommand.CreateFromTask(async () => {
+			if ((ProjectProvider.Current.SavePath ?? await SaveProjectDialog.Handle(RxVoid.Default)) is { } path)
+				ProjectProvider.Current.Save(FileSystem, path);
+		});
+		CloseProjectCommand = ReactiveCommand.Create(() => SetProject(new Project()));
+		OpenDocumentCommand = ReactiveCommand.Create<int>(TryLoadReferenced);
+		AttachReferenceDocumentCommand = ReactiveCommand.Create<Uri>(uri => SelectedTab?.AttachReference(uri.LocalPath));
+		DetachReferenceCommand = ReactiveCommand.Create(() => { if (SelectedTab is { } tab) tab.Reference = null; });
+		RenameDocumentCommand = ReactiveCommand.CreateFromTask<int>(async id => {
+			if (ProjectProvider.Current.FindItem(id) is not { } item) return;
+			var name = await ShowInputDialog.Handle((Resources.ProjectExplorer_ContextMenu_ChangeDisplayName,
+				item is DocumentItem d ? d.DisplayTitle : item.DisplayName));
+			if (!string.IsNullOrWhiteSpace(name)) item.DisplayName = name.Trim();
+		});
+		MoveProjectItemCommand = ReactiveCommand.CreateFromTask<int>(async id => {
+			var vm = new SelectFolderDialogViewModel(null, null, FileSystem, ProjectProvider.Current, id);
+			if (await ShowSelectFolderDialog.Handle(vm) is { } message) ProjectProvider.Current.MoveItem(id, message.Id);
+		});
+		RemoveDocumentCommand = ReactiveCommand.Create<int>(id => ProjectProvider.Current.RemoveItem(id));
+		CreateDirectoryCommand = ReactiveCommand.CreateFromTask<int>(async id => {
+			var name = await ShowInputDialog.Handle((Resources.ProjectExplorer_ContextMenu_CreateFolder_Folder, "New folder"));
+			if (!string.IsNullOrWhiteSpace(name)) ProjectProvider.Current.AddDirectory(id, name.Trim());
+		});
 		PackageManagerCommand = ReactiveCommand.CreateFromTask(async () => {
 			var vm = new PkgManWindowViewModel(new PackageManager(FileSystem));
 			await ShowPackageManager.Handle(vm);
@@ -70,7 +114,21 @@ public partial class MainWindowViewModel : ReactiveObject {
 	public TabItemViewModel OpenSubtitle(string path) {
 		var open = Tabs.FirstOrDefault(t => t.Workspace.SavePath == path);
 		if (open is not null) return SelectedTab = open;
-		return OpenWorkspace(Workspace.Open(FileSystem, path, ProjectProvider.Current.NextWorkspaceId()));
+		var id = ProjectProvider.Current.FindDocument(path)?.Id ?? ProjectProvider.Current.NextWorkspaceId();
+		return OpenWorkspace(Workspace.Open(FileSystem, path, id));
+	}
+
+	/// <summary>Opens the project's document <paramref name="id"/> in a tab, or shows its tab.</summary>
+	public void TryLoadReferenced(int id) {
+		if (Tabs.FirstOrDefault(t => t.Workspace.Id == id) is { } tab) SelectedTab = tab;
+		else if (ProjectProvider.Current.FindItem(id) is DocumentItem { Uri: { } uri }) OpenWorkspace(Workspace.Open(FileSystem, uri.LocalPath, id));
+	}
+
+	/// <summary>Closes every tab and makes <paramref name="project"/> the current project.</summary>
+	private void SetProject(Project project) {
+		foreach (var tab in Tabs) tab.Workspace.FileModifiedExternally -= OnFileModified;
+		Tabs.Clear();
+		ProjectProvider.Current = project;
 	}
 
 	/// <summary>Adds a tab for <paramref name="workspace"/> and shows it.</summary>
@@ -101,6 +159,18 @@ public partial class MainWindowViewModel : ReactiveObject {
 	public ICommand SaveSubtitleCommand { get; }
 	public ICommand SaveSubtitleAsCommand { get; }
 	public ICommand PackageManagerCommand { get; }
+	public ICommand OpenProjectCommand { get; }
+	public ICommand SaveProjectCommand { get; }
+	public ICommand CloseProjectCommand { get; }
+	public ICommand OpenDocumentCommand { get; }
+	public ICommand AttachReferenceDocumentCommand { get; }
+	public ICommand DetachReferenceCommand { get; }
+	public ICommand RenameDocumentCommand { get; }
+	public ICommand RenameDirectoryCommand => RenameDocumentCommand;
+	public ICommand MoveProjectItemCommand { get; }
+	public ICommand RemoveDocumentCommand { get; }
+	public ICommand RemoveDirectoryCommand => RemoveDocumentCommand;
+	public ICommand CreateDirectoryCommand { get; }
 
 	#endregion
 }

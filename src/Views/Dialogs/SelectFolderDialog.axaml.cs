@@ -1,3 +1,4 @@
+using ReactiveUI;
 using ReactiveUI.Avalonia;
 using Ameko.Messages;
 using ReactiveUI.Primitives;
@@ -9,6 +10,13 @@ using Ameko.I18N;
 namespace Ameko.Views.Dialogs;
 
 public partial class SelectFolderDialog : ReactiveWindow<SelectFolderDialogViewModel> {
+    public SelectFolderDialog()
+    {
+        InitializeComponent();
+        KeyDown += OnKeyDown;
+        this.WhenActivated(BeforeActivation);
+    }
+
     private void OnKeyDown(object? sender, KeyEventArgs e)
     {
         switch (e.Key){

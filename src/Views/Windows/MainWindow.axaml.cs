@@ -13,6 +13,7 @@ namespace Ameko.Views.Windows;
 public partial class MainWindow : ReactiveWindow<MainWindowViewModel>
 {
     private static readonly FilePickerFileType AssFiles = new("ASS subtitles") { Patterns = ["*.ass"] };
+    private static readonly FilePickerFileType ProjectFiles = new("Ameko projects") { Patterns = ["*.aproj"] };
 
     public MainWindow()
     {
@@ -56,6 +57,31 @@ public partial class MainWindow : ReactiveWindow<MainWindowViewModel>
                         .ShowDialog<FileModifiedDialogClosedMessage?>(this));
                 context.SetOutput(message);
             }).DisposeWith(disposables);
+            vm.OpenProjectDialog.RegisterHandler(async context =>
+            {
+                var files = await StorageProvider.OpenFilePickerAsync(new FilePickerOpenOptions { FileTypeFilter = [ProjectFiles] });
+                context.SetOutput(files.Count > 0 ? files[0].TryGetLocalPath() : null);
+            }).DisposeWith(disposables);
+
+            vm.SaveProjectDialog.RegisterHandler(async context =>
+            {
+                var file = await StorageProvider.SaveFilePickerAsync(new FilePickerSaveOptions
+                {
+                    SuggestedFileName = "project.aproj",
+                    DefaultExtension = "aproj",
+                    FileTypeChoices = [ProjectFiles],
+                });
+                context.SetOutput(file?.TryGetLocalPath());
+            }).DisposeWith(disposables);
+
+            vm.ShowSelectFolderDialog.RegisterHandler(async context =>
+                context.SetOutput(await new SelectFolderDialog { ViewModel = context.Input }.ShowDialog<SelectFolderMessage?>(this))
+            ).DisposeWith(disposables);
+
+            vm.ShowInputDialog.RegisterHandler(async context =>
+                context.SetOutput(await new InputDialog(context.Input.Title, context.Input.Text).ShowDialog<string?>(this))
+            ).DisposeWith(disposables);
+
             ViewModel?.ShowPackageManager.RegisterHandler(context =>
             {
                 new PkgManWindow { DataContext = context.Input }.Show(this);
