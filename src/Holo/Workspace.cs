@@ -68,7 +68,9 @@ public partial class Workspace : ReactiveObject {
 		Knp.Write(Document);
 		var text = Document.ToAss();
 		_knownText = text;
+		if (_watcher is not null) _watcher.EnableRaisingEvents = false; // our own write is no outside change
 		fs.File.WriteAllText(path, text);
+		if (_watcher is not null) _watcher.EnableRaisingEvents = true;
 		var moved = path != SavePath;
 		SavePath = path;
 		IsSaved = true;
