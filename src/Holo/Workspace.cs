@@ -1,6 +1,7 @@
 using System.Collections.ObjectModel;
 using System.IO.Abstractions;
 using AssCS;
+using Holo.Media;
 using ReactiveUI;
 
 namespace Holo;
@@ -15,6 +16,7 @@ public partial class Workspace : ReactiveObject {
 
 	public Workspace(Document document, int id, string? savePath = null) {
 		Document = document;
+		MediaController = new MediaController(document);
 		Id = id;
 		SavePath = savePath;
 		SelectedEvent = document.Events.FirstOrDefault();
@@ -23,6 +25,9 @@ public partial class Workspace : ReactiveObject {
 
 	public int Id { get; }
 	public Document Document { get; }
+
+	/// <summary>The document's video.</summary>
+	public MediaController MediaController { get; }
 
 	/// <summary>Path of the file the document was read from or saved to; null while never saved.</summary>
 	[Reactive] public partial string? SavePath { get; set; }

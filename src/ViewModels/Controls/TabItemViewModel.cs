@@ -1,9 +1,11 @@
 using System.IO.Abstractions;
 using System.Windows.Input;
+using Ameko.DataModels;
 using Ameko.Messages;
 using Ameko.ViewModels.Dialogs;
 using AssCS;
 using Holo;
+using Holo.Media;
 using ReactiveUI;
 using ReactiveUI.Primitives;
 
@@ -25,6 +27,22 @@ public partial class TabItemViewModel : ReactiveObject {
 	/// <summary>Shows PasteOverDialog; gives its message, or null when it was closed without one.</summary>
 	public Interaction<PasteOverDialogViewModel, PasteOverDialogClosedMessage?> ShowPasteOverDialog { get; } = new();
 
+	/// <summary>True while a video is being indexed; <see cref="IndexingProgress"/> runs from 0 to 1.</summary>
+	[Reactive] public partial bool IsIndexing { get; set; }
+	[Reactive] public partial double IndexingProgress { get; set; }
+
+	/// <summary>Asks for a video file to open; gives its path, or null.</summary>
+	public Interaction<RxVoid, string?> OpenVideoDialog { get; } = new();
+
+	/// <summary>Shows SelectTrackDialog; gives its message, or null when it was closed without one.</summary>
+	public Interaction<SelectTrackDialogViewModel, SelectTrackMessage?> ShowSelectTrackDialog { get; } = new();
+
+	/// <summary>Puts a PNG image on the system clipboard.</summary>
+	public Interaction<byte[], RxVoid> CopyImageToClipboard { get; } = new();
+
+	/// <summary>Asks where to save a frame, from a suggested file name; gives the path, or null.</summary>
+	public Interaction<string, string?> SaveFrameDialog { get; } = new();
+
 	public TabItemViewModel(Workspace workspace, IFileSystem fileSystem) {
 		Workspace = workspace;
 		FileSystem = fileSystem;
@@ -39,7 +57,66 @@ public partial class TabItemViewModel : ReactiveObject {
 			var message = await ShowPasteOverDialog.Handle(new PasteOverDialogViewModel(null, null, FileSystem));
 			if (message is not null) PasteOver(text, message);
 		});
+
+		var media = workspace.MediaController;
+		var loaded = media.WhenAnyValue(m => m.IsVideoLoaded);
+		OpenVideoCommand = ReactiveCommand.CreateFromTask(async () => {
+			if (await OpenVideoDialog.Handle(RxVoid.Default) is { } path) await OpenVideo(path);
+		});
+		ChangeTracksCommand = ReactiveCommand.CreateFromTask(async () => {
+			var tracks = media.VideoInfo!.AudioTracks.Select((name, i) => new TrackInformation(name, i)).ToList();
+			var vm = new SelectTrackDialogViewModel(null, null, FileSystem, tracks, media.AudioTrack);
+			if (await ShowSelectTrackDialog.Handle(vm) is { } message) media.SetAudioTrack(message.TrackIndex);
+		}, loaded);
+		CloseVideoCommand = ReactiveCommand.Create(media.CloseVideo, loaded);
+		PlayPauseCommand = ReactiveCommand.Create(() => {
+			if (media.IsVideoPlaying) media.Stop();
+			else media.Play();
+		});
+		PlaySelectionCommand = ReactiveCommand.Create(() => {
+			if (Workspace.SelectedEvent is { } e) media.PlaySelection(e.Start, e.End);
+		});
+		ToggleAutoSeekCommand = ReactiveCommand.Create(() => { media.IsAutoSeekEnabled = !media.IsAutoSeekEnabled; });
+		ToggleMuteCommand = ReactiveCommand.Create(() => { media.IsMuted = !media.IsMuted; });
+		ZoomInCommand = ReactiveCommand.Create(() => media.Zoom(1));
+		ZoomOutCommand = ReactiveCommand.Create(() => media.Zoom(-1));
+		CopyFrameCommand = CopyFrame(FrameType.Full, loaded);
+		CopyFrameVideoOnlyCommand = CopyFrame(FrameType.VideoOnly, loaded);
+		CopyFrameSubsOnlyCommand = CopyFrame(FrameType.SubtitlesOnly, loaded);
+		SaveFrameCommand = SaveFrame(FrameType.Full, loaded);
+		SaveFrameVideoOnlyCommand = SaveFrame(FrameType.VideoOnly, loaded);
+		SaveFrameSubsOnlyCommand = SaveFrame(FrameType.SubtitlesOnly, loaded);
+
+		workspace.WhenAnyValue(w => w.SelectedEvent).Subscribe(e => {
+			if (e is not null && media.IsAutoSeekEnabled) media.SeekTo(e.Start, true);
+		});
 	}
+
+	/// <summary>Loads the video at <paramref name="path"/> into this tab, showing the indexing progress.</summary>
+	public async Task<bool> OpenVideo(string path) {
+		IndexingProgress = 0;
+		IsIndexing = true;
+		try {
+			return await Workspace.MediaController.OpenVideoAsync(path, new Progress<double>(p => IndexingProgress = p));
+		}
+		finally {
+			IsIndexing = false;
+		}
+	}
+
+	private ICommand CopyFrame(FrameType type, IObservable<bool> canExecute) =>
+		ReactiveCommand.CreateFromTask(async () => {
+			await CopyImageToClipboard.Handle(await Workspace.MediaController.GetFrameAsync(type));
+		}, canExecute);
+
+	private ICommand SaveFrame(FrameType type, IObservable<bool> canExecute) =>
+		ReactiveCommand.CreateFromTask(async () => {
+			var media = Workspace.MediaController;
+			var suffix = type switch { FrameType.VideoOnly => "_video", FrameType.SubtitlesOnly => "_subs", _ => "" };
+			var name = $"{Path.GetFileNameWithoutExtension(media.VideoInfo!.Path)}_{media.CurrentFrame}{suffix}.png";
+			if (await SaveFrameDialog.Handle(name) is not { } path) return;
+			FileSystem.File.WriteAllBytes(path, await media.GetFrameAsync(type));
+		}, canExecute);
 
 	/// <summary>
 	/// Replaces the chosen fields of the selected events with those of the events in
@@ -65,6 +142,21 @@ public partial class TabItemViewModel : ReactiveObject {
 
 	public ICommand CopyEventsCommand { get; }
 	public ICommand PasteOverCommand { get; }
+	public ICommand OpenVideoCommand { get; }
+	public ICommand ChangeTracksCommand { get; }
+	public ICommand CloseVideoCommand { get; }
+	public ICommand PlayPauseCommand { get; }
+	public ICommand PlaySelectionCommand { get; }
+	public ICommand ToggleAutoSeekCommand { get; }
+	public ICommand ToggleMuteCommand { get; }
+	public ICommand ZoomInCommand { get; }
+	public ICommand ZoomOutCommand { get; }
+	public ICommand CopyFrameCommand { get; }
+	public ICommand CopyFrameVideoOnlyCommand { get; }
+	public ICommand CopyFrameSubsOnlyCommand { get; }
+	public ICommand SaveFrameCommand { get; }
+	public ICommand SaveFrameVideoOnlyCommand { get; }
+	public ICommand SaveFrameSubsOnlyCommand { get; }
 
 	#endregion
 }

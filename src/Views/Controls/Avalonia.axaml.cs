@@ -1,10 +1,14 @@
-using System.Reactive.Linq;
+using Ameko.Messages;
+using Ameko.Views.Dialogs;
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.Presenters;
 using Avalonia.Controls.Primitives;
 using Avalonia.Input;
+using Avalonia.Input.Platform;
 using Avalonia.Markup.Xaml;
+using Avalonia.Media.Imaging;
+using Avalonia.Platform.Storage;
 using Holo;
 using Ameko.ViewModels.Controls;
 using ReactiveUI;
@@ -14,6 +18,10 @@ using ReactiveUI.Primitives.Disposables;
 
 namespace Ameko.Views.Controls;
 
+/// <summary>
+/// The video area of a tab: the frame with the subtitles, the seek bar and the player's buttons.
+/// Serves the view model's file, dialog and clipboard requests.
+/// </summary>
 public partial class TabItemVideoArea : ReactiveUserControl<TabItemViewModel>
 {
     public TabItemVideoArea()
@@ -34,6 +42,40 @@ public partial class TabItemVideoArea : ReactiveUserControl<TabItemViewModel>
                     vm.Workspace.MediaController.Resume();
                 }
             };
+
+            vm.OpenVideoDialog.RegisterHandler(async context =>
+            {
+                var files = await TopLevel.GetTopLevel(this)!.StorageProvider.OpenFilePickerAsync(new FilePickerOpenOptions
+                {
+                    AllowMultiple = false,
+                    FileTypeFilter = [new FilePickerFileType("Video") { Patterns = ["*.mkv", "*.mp4", "*.webm", "*.avi", "*.mov"] }, FilePickerFileTypes.All],
+                });
+                context.SetOutput(files.Count > 0 ? files[0].TryGetLocalPath() : null);
+            }).DisposeWith(disposables);
+
+            vm.SaveFrameDialog.RegisterHandler(async context =>
+            {
+                var file = await TopLevel.GetTopLevel(this)!.StorageProvider.SaveFilePickerAsync(new FilePickerSaveOptions
+                {
+                    SuggestedFileName = context.Input,
+                    DefaultExtension = "png",
+                    FileTypeChoices = [FilePickerFileTypes.ImagePng],
+                });
+                context.SetOutput(file?.TryGetLocalPath());
+            }).DisposeWith(disposables);
+
+            vm.ShowSelectTrackDialog.RegisterHandler(async context =>
+            {
+                var owner = (Window)TopLevel.GetTopLevel(this)!;
+                context.SetOutput(await new SelectTrackDialog { ViewModel = context.Input }.ShowDialog<SelectTrackMessage?>(owner));
+            }).DisposeWith(disposables);
+
+            vm.CopyImageToClipboard.RegisterHandler(async context =>
+            {
+                if (TopLevel.GetTopLevel(this)?.Clipboard is { } clipboard)
+                    await clipboard.SetBitmapAsync(new Bitmap(new MemoryStream(context.Input)));
+                context.SetOutput(RxVoid.Default);
+            }).DisposeWith(disposables);
 
             new ActionDisposable(() => { }).DisposeWith(disposables);
             return;
