@@ -29,7 +29,7 @@ public class VideoTests
 
     private static TabItemViewModel OpenTab()
     {
-        var doc = Document.Parse(DocumentTests.Sample.Replace("Dialogue: 0,0:00:01.00,0:00:03.50", "Dialogue: 0,0:00:00.50,0:00:01.50"));
+        var doc = Document.Parse(DocumentTests.Sample.Replace("Dialogue: 0,0:00:01.00,0:00:03.50", "Dialogue: 0,0:00:00.48,0:00:01.50"));
         var tab = new TabItemViewModel(new Workspace(doc, 1), new FileSystem());
         tab.OpenVideoDialog.RegisterHandler(c => c.SetOutput(Video.Value));
         tab.OpenVideoCommand.Execute(null);
@@ -102,7 +102,7 @@ public class VideoTests
         tab.Workspace.SetSelection(events[2], [events[2]]);
         Assert.Equal(47, media.CurrentFrame);
 
-        // 0.5 s falls inside frame 11 (0.459-0.501 s); the event first shows on frame 12.
+        // 0.48 s falls inside frame 11 (0.459-0.501 s); the event first shows on frame 12.
         tab.Workspace.SetSelection(events[0], [events[0]]);
         Assert.Equal(12, media.CurrentFrame);
 
@@ -149,15 +149,16 @@ public class VideoTests
     public void SavedFramesHoldTheSubtitleOnTheVideoOrAlone()
     {
         var tab = OpenTab();
-        tab.Workspace.MediaController.SeekTo(Time.FromSeconds(1));
+        tab.Workspace.MediaController.SeekTo(12);
         var full = Save(tab, tab.SaveFrameCommand, "full.png");
         var video = Save(tab, tab.SaveFrameVideoOnlyCommand, "video.png");
         var subs = Save(tab, tab.SaveFrameSubsOnlyCommand, "subs.png");
         Assert.All([full, video, subs], png => Assert.Equal(0x89504E47u, (uint)(png[0] << 24 | png[1] << 16 | png[2] << 8 | png[3])));
         Assert.NotEqual(full, video);
 
-        // Where no event is shown, the frame is the video alone and the subtitles layer is empty.
-        tab.Workspace.MediaController.SeekTo(Time.FromSeconds(1.8));
+        // Frame 11 starts at 0.459 s (counted from the video's first frame), before the event's 0.48 s:
+        // it is the video alone and the subtitles layer is empty.
+        tab.Workspace.MediaController.SeekTo(11);
         Assert.Equal(Save(tab, tab.SaveFrameCommand, "full2.png"), Save(tab, tab.SaveFrameVideoOnlyCommand, "video2.png"));
         Assert.True(Save(tab, tab.SaveFrameSubsOnlyCommand, "subs2.png").Length < subs.Length);
     }

@@ -12,6 +12,7 @@ public sealed class MediaProvider {
 	private readonly Lock _lock = new();
 	private readonly string _subtitlePath = Path.Combine(Path.GetTempPath(), $"ameko-subs-{Guid.NewGuid():N}.ass");
 	private string? _subtitleText;
+	private double _start; // the indexed video's first frame time: frame times count from it
 
 	/// <summary>Reads the video's facts and counts its frames; null when the file holds no readable video.</summary>
 	public VideoInfo? Index(string path, IProgress<double>? progress) {
@@ -34,12 +35,15 @@ public sealed class MediaProvider {
 		// Indexing: one packet a frame, read in order; the time of each gives the progress.
 		var probe = Start("ffprobe", "-v", "error", "-select_streams", "v:0", "-show_entries", "packet=pts_time", "-of", "csv=p=0", path);
 		var frames = 0;
+		_start = double.MaxValue;
 		while (probe.StandardOutput.ReadLine() is { } line) {
 			if (line.Trim().Length == 0) continue;
 			frames++;
-			if (duration > 0 && double.TryParse(line.Trim().TrimEnd(','), CultureInfo.InvariantCulture, out var pts))
-				progress?.Report(Math.Clamp(pts / duration, 0, 1));
+			if (!double.TryParse(line.Trim().TrimEnd(','), CultureInfo.InvariantCulture, out var pts)) continue;
+			_start = Math.Min(_start, pts);
+			if (duration > 0) progress?.Report(Math.Clamp(pts / duration, 0, 1));
 		}
+		if (_start == double.MaxValue) _start = 0;
 		probe.WaitForExit();
 		progress?.Report(1);
 		return new VideoInfo(path, frames, int.Parse(rate[0]), int.Parse(rate[1]),
@@ -56,17 +60,18 @@ public sealed class MediaProvider {
 				File.WriteAllText(_subtitlePath, subtitles);
 				_subtitleText = subtitles;
 			}
-			// Seek half a frame early: the first frame at or after that point is the one asked for.
-			var seek = Math.Max(0, (frame - 0.5) * info.RateDenominator / info.RateNumerator).ToString(CultureInfo.InvariantCulture);
-			var rate = $"{info.RateNumerator}/{info.RateDenominator}";
-			List<string> args = ["-v", "error", "-ss", seek, "-copyts"];
+			// Seek half a frame early: the first frame at or after that point is the one asked for. It is
+			// then stamped with its time counted from the first frame, the time the subtitles are drawn at.
+			var time = (double)frame * info.RateDenominator / info.RateNumerator;
+			var seek = Math.Max(0, _start + time - 0.5 * info.RateDenominator / info.RateNumerator);
+			List<string> args = ["-v", "error"];
 			args.AddRange(type == FrameType.SubtitlesOnly
-				? ["-f", "lavfi", "-i", $"color=c=black@0:s={info.Width}x{info.Height}:r={rate},format=rgba"]
-				: ["-i", info.Path]);
-			args.AddRange(["-an", "-frames:v", "1"]);
+				? ["-f", "lavfi", "-i", $"color=c=black@0:s={info.Width}x{info.Height},format=rgba"]
+				: ["-ss", seek.ToString(CultureInfo.InvariantCulture), "-i", info.Path]);
+			var filter = $"setpts=PTS-STARTPTS+{time.ToString(CultureInfo.InvariantCulture)}/TB";
 			if (type != FrameType.VideoOnly)
-				args.AddRange(["-vf", $"subtitles=filename='{_subtitlePath}'" + (type == FrameType.SubtitlesOnly ? ":alpha=1" : "")]);
-			args.AddRange(["-f", "image2pipe", "-c:v", "png", "-"]);
+				filter += $",subtitles=filename='{_subtitlePath}'" + (type == FrameType.SubtitlesOnly ? ":alpha=1" : "");
+			args.AddRange(["-an", "-frames:v", "1", "-vf", filter, "-f", "image2pipe", "-c:v", "png", "-"]);
 			using var ffmpeg = Start("ffmpeg", [.. args]);
 			using var png = new MemoryStream();
 			ffmpeg.StandardOutput.BaseStream.CopyTo(png);
