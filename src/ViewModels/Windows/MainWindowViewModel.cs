@@ -153,6 +153,9 @@ public partial class MainWindowViewModel : ReactiveObject {
 		Keybinds.Register("ameko.event.copy", "Ctrl+C", KeybindContext.Grid, ForTab(t => t.CopyEventsCommand));
 		Keybinds.Register("ameko.event.pasteOver", "Ctrl+Shift+V", KeybindContext.Grid, ForTab(t => t.PasteOverCommand));
 		Keybinds.Register("ameko.event.editStyle", null, KeybindContext.Grid, ForTab(t => t.EditStyleCommand));
+		Keybinds.Register("ameko.video.open", null, KeybindContext.Global, ForTab(t => t.OpenVideoCommand));
+		Keybinds.Register("ameko.video.changeTracks", null, KeybindContext.Global, ForTab(t => t.ChangeTracksCommand));
+		Keybinds.Register("ameko.video.close", null, KeybindContext.Global, ForTab(t => t.CloseVideoCommand));
 		Keybinds.Register("ameko.subtitle.knp", null, KeybindContext.Global, OpenKnpCommand);
 		Keybinds.Register("ameko.scripts.playground", null, KeybindContext.Global, PlaygroundCommand);
 		Keybinds.Register("ameko.edit.search", "Ctrl+F", KeybindContext.Global, SearchCommand);
