@@ -12,9 +12,14 @@ using Time = AssCS.Time;
 
 namespace Ameko.ViewModels.Dialogs;
 
+/// <summary>
+/// Jump to: collects a line number (from 1) and, with a video loaded, a frame or a time.
+/// </summary>
 public partial class JumpDialogViewModel : TestableContentDialogViewModel {
-	[Reactive] public Time Time { get; set; }
-	[Reactive] public int Line { get; set; }
+	[Reactive] public partial Time Time { get; set; } = new();
+	[Reactive] public partial int Line { get; set; }
+	[Reactive] public partial int Frame { get; set; }
+	[Reactive] public partial bool IsVideoLoaded { get; set; }
 
 	/// <summary>
 	/// Constructor solely for the purpose of xaml designer.
@@ -25,13 +30,10 @@ public partial class JumpDialogViewModel : TestableContentDialogViewModel {
 	public JumpDialogViewModel(ILoggerFactory? lf, AmekoSettings? ss, IFileSystem? fs) :
 		base(lf, ss, fs) {
 
-		// The command only builds the close message from the current Time and Line; it does not
+		// The command only builds the close message from the current Frame, Time and Line; it does not
 		// move anything, so whoever handles the message performs the jump.
 		ConfirmCommand = ReactiveCommand.Create(
-			() => new JumpDialogClosedMessage(new LineJumper() {
-				BaseTime = Time,
-				LineNumber = Line
-			})
+			() => new JumpDialogClosedMessage(Frame, Line, Time)
 		);
 	}
 

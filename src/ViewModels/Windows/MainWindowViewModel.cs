@@ -137,6 +137,8 @@ public partial class MainWindowViewModel : ReactiveObject {
 			ShowSelectDialog.Handle(new SelectDialogViewModel(null, null, FileSystem, ProjectProvider)));
 		SortLinesCommand = ReactiveCommand.CreateFromTask(() =>
 			ShowSortDialog.Handle(new SortDialogViewModel(null, null, FileSystem, ProjectProvider)));
+		JumpToCommand = ReactiveCommand.CreateFromTask(JumpTo);
+		ShiftTimesCommand = ReactiveCommand.CreateFromTask(ShiftTimes);
 
 		// One line per command: identifier, default key, context, command.
 		Keybinds = new KeybindRegistrar(fileSystem);
@@ -161,6 +163,8 @@ public partial class MainWindowViewModel : ReactiveObject {
 		Keybinds.Register("ameko.edit.search", "Ctrl+F", KeybindContext.Global, SearchCommand);
 		Keybinds.Register("ameko.edit.selectLines", null, KeybindContext.Global, SelectLinesCommand);
 		Keybinds.Register("ameko.subtitle.sortLines", null, KeybindContext.Global, SortLinesCommand);
+		Keybinds.Register("ameko.timing.jumpTo", "Ctrl+G", KeybindContext.Global, JumpToCommand);
+		Keybinds.Register("ameko.timing.shiftTimes", "Ctrl+I", KeybindContext.Global, ShiftTimesCommand);
 	}
 
 	/// <summary>Opens the subtitle at <paramref name="path"/> in a new tab, or shows its tab.</summary>
@@ -222,6 +226,8 @@ public partial class MainWindowViewModel : ReactiveObject {
 	public ICommand SearchCommand { get; }
 	public ICommand SelectLinesCommand { get; }
 	public ICommand SortLinesCommand { get; }
+	public ICommand JumpToCommand { get; }
+	public ICommand ShiftTimesCommand { get; }
 	public ICommand OpenProjectCommand { get; }
 	public ICommand SaveProjectCommand { get; }
 	public ICommand CloseProjectCommand { get; }

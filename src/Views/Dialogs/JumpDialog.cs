@@ -16,18 +16,13 @@ namespace Ameko.Views.Dialogs;
 
 public partial class JumpDialog : ReactiveWindow<JumpDialogViewModel>
 {
-    [GeneratedCode("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "12.1.1.0")]
-    [ExcludeFromCodeCoverage]
-    public void InitializeComponent(bool loadXaml = true)
+    public JumpDialog()
     {
-        if (loadXaml) {
-            Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(this);
-        }
-        {
-            global::Avalonia.Controls.INameScope nameScope = this.FindNameScope();
-            TimeBox = nameScope?.Find<global::Ameko.Views.Controls.TimeTextBox>("TimeBox");
-        }
+        InitializeComponent();
+        KeyDown += JumpDialog_OnKeyDown;
+        this.WhenActivated(OnActivated);
     }
+
     private void JumpDialog_OnKeyDown(object? sender, KeyEventArgs e)
     {
         switch (e.Key)

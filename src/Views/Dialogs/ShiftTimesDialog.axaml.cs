@@ -17,6 +17,8 @@ public partial class ShiftTimesDialog : ReactiveWindow<ShiftTimesDialogViewModel
     public ShiftTimesDialog()
     {
         AvaloniaXamlLoader.Load(this);
+        AddHandler(KeyUpEvent, KeyUp);
+        this.WhenActivated(VmReady);
     }
 
     private void KeyUp(object? sender, KeyEventArgs e)

@@ -129,6 +129,12 @@ public partial class MainWindow : ReactiveWindow<MainWindowViewModel>
             vm.ShowSortDialog.RegisterHandler(async context =>
                 context.SetOutput(await new SortDialog { ViewModel = context.Input }.ShowDialog<EmptyMessage?>(this)))
                 .DisposeWith(disposables);
+            vm.ShowJumpDialog.RegisterHandler(async context =>
+                context.SetOutput(await new JumpDialog { ViewModel = context.Input }.ShowDialog<JumpDialogClosedMessage?>(this)))
+                .DisposeWith(disposables);
+            vm.ShowShiftTimesDialog.RegisterHandler(async context =>
+                context.SetOutput(await new ShiftTimesDialog { ViewModel = context.Input }.ShowDialog<EmptyMessage?>(this)))
+                .DisposeWith(disposables);
         });
     }
 
