@@ -21,6 +21,17 @@ public partial class Project : ReactiveObject {
 	/// <summary>Path of the project file; null while the project was never saved.</summary>
 	[Reactive] public partial string? SavePath { get; set; }
 
+	/// <summary>The project's own settings; null where the configuration's apply.</summary>
+	[Reactive] public partial int? CpsWarnThreshold { get; set; }
+	[Reactive] public partial bool? CpsIncludesWhitespace { get; set; }
+	[Reactive] public partial bool? CpsIncludesPunctuation { get; set; }
+	[Reactive] public partial bool? UseSoftLinebreaks { get; set; }
+	[Reactive] public partial int? DefaultLayer { get; set; }
+	[Reactive] public partial string? SpellcheckCulture { get; set; }
+
+	/// <summary>Words the spellchecker takes as right in this project.</summary>
+	public ObservableCollection<string> CustomWords { get; } = [];
+
 	/// <summary>The workspace being worked on.</summary>
 	[Reactive] public partial Workspace? WorkingSpace { get; set; }
 
@@ -96,15 +107,24 @@ public partial class Project : ReactiveObject {
 			: new() { Name = i.DisplayName, Children = ToFiles(i.Children) };
 		List<ProjectFileItem> ToFiles(IEnumerable<ProjectItem> items) =>
 			items.Where(i => i is not DocumentItem { Uri: null }).Select(ToFile).ToList();
-		fs.File.WriteAllText(path, JsonSerializer.Serialize(new ProjectFile { Items = ToFiles(LoadedItems) }, JsonOptions));
+		fs.File.WriteAllText(path, JsonSerializer.Serialize(new ProjectFile {
+			Items = ToFiles(LoadedItems), CpsWarnThreshold = CpsWarnThreshold, CpsIncludesWhitespace = CpsIncludesWhitespace,
+			CpsIncludesPunctuation = CpsIncludesPunctuation, UseSoftLinebreaks = UseSoftLinebreaks, DefaultLayer = DefaultLayer,
+			SpellcheckCulture = SpellcheckCulture, CustomWords = [.. CustomWords],
+		}, JsonOptions));
 		SavePath = path;
 	}
 
 	/// <summary>Reads the project file at <paramref name="path"/>; its documents are not opened.</summary>
 	public static Project Load(IFileSystem fs, string path) {
-		var project = new Project { SavePath = path };
 		var dir = fs.Path.GetDirectoryName(fs.Path.GetFullPath(path))!;
 		var file = JsonSerializer.Deserialize<ProjectFile>(fs.File.ReadAllText(path), JsonOptions) ?? new();
+		var project = new Project {
+			SavePath = path, CpsWarnThreshold = file.CpsWarnThreshold, CpsIncludesWhitespace = file.CpsIncludesWhitespace,
+			CpsIncludesPunctuation = file.CpsIncludesPunctuation, UseSoftLinebreaks = file.UseSoftLinebreaks,
+			DefaultLayer = file.DefaultLayer, SpellcheckCulture = file.SpellcheckCulture,
+		};
+		foreach (var word in file.CustomWords) project.CustomWords.Add(word);
 		void Add(IEnumerable<ProjectFileItem> items, ICollection<ProjectItem> into) {
 			foreach (var i in items) {
 				if (i.Path is not null) {
@@ -128,6 +148,13 @@ public partial class Project : ReactiveObject {
 /// </summary>
 public class ProjectFile {
 	public List<ProjectFileItem> Items { get; set; } = [];
+	public int? CpsWarnThreshold { get; set; }
+	public bool? CpsIncludesWhitespace { get; set; }
+	public bool? CpsIncludesPunctuation { get; set; }
+	public bool? UseSoftLinebreaks { get; set; }
+	public int? DefaultLayer { get; set; }
+	public string? SpellcheckCulture { get; set; }
+	public List<string> CustomWords { get; set; } = [];
 }
 
 /// <summary>

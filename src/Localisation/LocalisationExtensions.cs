@@ -13,3 +13,13 @@ public static class LocalisationExtensions {
 	public static string ToLoc(this string key) =>
 		Tables.Select(t => t.GetString(key)).FirstOrDefault(s => s is not null) ?? key;
 }
+
+/// <summary>
+/// The display languages the string tables are written in.
+/// </summary>
+public class LanguageProvider {
+	/// <summary>A display language: its culture name and its name.</summary>
+	public record Language(string Locale, string DisplayName);
+
+	public IReadOnlyList<Language> AvailableLanguages { get; } = [new("en-US", "English (United States)")];
+}

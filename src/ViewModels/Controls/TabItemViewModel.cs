@@ -4,6 +4,7 @@ using Ameko.Messages;
 using Ameko.ViewModels.Dialogs;
 using AssCS;
 using Holo;
+using Holo.Configuration;
 using ReactiveUI;
 using ReactiveUI.Primitives;
 
@@ -27,6 +28,12 @@ public partial class TabItemViewModel : ReactiveObject {
 
 	/// <summary>Shows StyleEditorDialog; gives its message, or null when it was closed without one.</summary>
 	public Interaction<StyleEditorDialogViewModel, StyleEditorDialogClosedMessage?> ShowStyleEditorDialog { get; } = new();
+	/// <summary>The program's configuration (grid and reference font size, grid padding), set by the main window.</summary>
+	[Reactive] public partial GlobalConfiguration Configuration { get; set; } = new();
+
+	/// <summary>How the grid counts CPS and past which value it marks an event; set by the main window.</summary>
+	[Reactive] public partial CpsRules? CpsRules { get; set; }
+
 	/// <summary>The reference document attached to this tab; null when none is.</summary>
 	[Reactive] public partial Document? Reference { get; set; }
 

@@ -67,6 +67,12 @@ public partial class MainWindowViewModel : ReactiveObject {
 	/// <summary>Asks for a name, under a title and from a first text; gives the name, or null.</summary>
 	public Interaction<(string Title, string Text), string?> ShowInputDialog { get; } = new();
 
+	/// <summary>The program's configuration, kept in the config folder.</summary>
+	public GlobalConfiguration Configuration { get; }
+	private CpsRules _cpsRules = null!;
+	public Interaction<ProjectConfigDialogViewModel, RxVoid> ShowProjectConfigDialog { get; } = new();
+	public Interaction<ConfigDialogViewModel, RxVoid> ShowConfigDialog { get; } = new();
+
 	/// <summary>The project explorer's git tab.</summary>
 	public GitToolboxViewModel GitToolboxViewModel { get; }
 
@@ -74,6 +80,13 @@ public partial class MainWindowViewModel : ReactiveObject {
 
 	public MainWindowViewModel(IFileSystem fileSystem) {
 		FileSystem = fileSystem;
+		Configuration = GlobalConfiguration.Load(fileSystem);
+		// The project's CPS rules where it sets them, else the configuration's; every tab's grid follows them.
+		this.WhenAnyValue(x => x.ProjectProvider.Current.CpsWarnThreshold, x => x.ProjectProvider.Current.CpsIncludesWhitespace,
+				x => x.ProjectProvider.Current.CpsIncludesPunctuation, x => x.Configuration.CpsWarnThreshold,
+				x => x.Configuration.CpsIncludesWhitespace, x => x.Configuration.CpsIncludesPunctuation,
+				(t, w, p, ct, cw, cp) => new CpsRules(t ?? ct, w ?? cw, p ?? cp))
+			.Subscribe(rules => { _cpsRules = rules; foreach (var tab in Tabs) tab.CpsRules = rules; });
 		this.WhenAnyValue(x => x.SelectedTab)
 			.Subscribe(tab => ProjectProvider.Current.WorkingSpace = tab?.Workspace);
 
@@ -138,6 +151,13 @@ public partial class MainWindowViewModel : ReactiveObject {
 		SortLinesCommand = ReactiveCommand.CreateFromTask(() =>
 			ShowSortDialog.Handle(new SortDialogViewModel(null, null, FileSystem, ProjectProvider)));
 
+		ProjectConfigCommand = ReactiveCommand.CreateFromTask(() =>
+			ShowProjectConfigDialog.Handle(new ProjectConfigDialogViewModel(null, null, FileSystem, ProjectProvider.Current, Configuration)));
+		ConfigurationCommand = ReactiveCommand.CreateFromTask(async () => {
+			await ShowConfigDialog.Handle(new ConfigDialogViewModel(null, null, FileSystem, Configuration));
+			Configuration.Save(FileSystem);
+		});
+
 		// One line per command: identifier, default key, context, command.
 		Keybinds = new KeybindRegistrar(fileSystem);
 		Keybinds.Register("ameko.file.new", "Ctrl+N", KeybindContext.Global, NewCommand);
@@ -158,6 +178,8 @@ public partial class MainWindowViewModel : ReactiveObject {
 		Keybinds.Register("ameko.edit.search", "Ctrl+F", KeybindContext.Global, SearchCommand);
 		Keybinds.Register("ameko.edit.selectLines", null, KeybindContext.Global, SelectLinesCommand);
 		Keybinds.Register("ameko.subtitle.sortLines", null, KeybindContext.Global, SortLinesCommand);
+		Keybinds.Register("ameko.subtitle.projectConfig", null, KeybindContext.Global, ProjectConfigCommand);
+		Keybinds.Register("ameko.app.configuration", null, KeybindContext.Global, ConfigurationCommand);
 	}
 
 	/// <summary>Opens the subtitle at <paramref name="path"/> in a new tab, or shows its tab.</summary>
@@ -185,9 +207,15 @@ public partial class MainWindowViewModel : ReactiveObject {
 	public TabItemViewModel OpenWorkspace(Workspace workspace) {
 		ProjectProvider.Current.AddWorkspace(workspace);
 		workspace.FileModifiedExternally += OnFileModified;
-		var tab = new TabItemViewModel(workspace, FileSystem);
+		var tab = new TabItemViewModel(workspace, FileSystem) { Configuration = Configuration, CpsRules = _cpsRules };
 		Tabs.Add(tab);
 		return SelectedTab = tab;
+	}
+
+	/// <summary>Saves the open documents that have a file and unsaved edits (autosave).</summary>
+	public void Autosave() {
+		foreach (var ws in Tabs.Select(t => t.Workspace).Where(w => w is { IsSaved: false, SavePath: not null }))
+			ws.Save(FileSystem, ws.SavePath!);
 	}
 
 	/// <summary>A command that runs the selected tab's command.</summary>
@@ -231,6 +259,8 @@ public partial class MainWindowViewModel : ReactiveObject {
 	public ICommand RemoveDocumentCommand { get; }
 	public ICommand RemoveDirectoryCommand => RemoveDocumentCommand;
 	public ICommand CreateDirectoryCommand { get; }
+	public ICommand ProjectConfigCommand { get; }
+	public ICommand ConfigurationCommand { get; }
 
 	#endregion
 }

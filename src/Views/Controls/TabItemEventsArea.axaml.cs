@@ -3,6 +3,7 @@ using Ameko.Messages;
 using Ameko.ViewModels.Controls;
 using Ameko.Views.Dialogs;
 using AssCS;
+using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Input.Platform;
 using ReactiveUI;
@@ -32,6 +33,9 @@ public partial class TabItemEventsArea : ReactiveUserControl<TabItemViewModel>
             if (ViewModel is not { } vm) return;
             var workspace = vm.Workspace;
             PullSelection();
+            vm.WhenAnyValue(x => x.Configuration.GridPadding, x => x.Configuration.GridFontSize, (p, f) => (p, f))
+                .Subscribe(g => (Resources["GridCellPadding"], Resources["GridFontSize"]) = (new Thickness(0, g.p), g.f))
+                .DisposeWith(disposables);
 
             NotifyCollectionChangedEventHandler onSelection = (_, _) => PullSelection();
             workspace.SelectedEventCollection.CollectionChanged += onSelection;

@@ -2,16 +2,24 @@ using Avalonia.Controls;
 using Avalonia.Input;
 using Avalonia.Interactivity;
 using Ameko.Services;
+using Ameko.Messages;
 using Ameko.ViewModels.Dialogs;
+using ReactiveUI;
+using ReactiveUI.Avalonia;
+using ReactiveUI.Primitives;
+using ReactiveUI.Primitives.Disposables;
 
 namespace Ameko.Views.Dialogs;
 
-public partial class ConfigDialog : Window
+public partial class ConfigDialog : ReactiveWindow<ConfigDialogViewModel>
 {
     public ConfigDialog()
     {
         InitializeComponent();
         KeyDown += OnKeyDown;
+        this.WhenActivated(disposables => ViewModel?.ShowInstallDictionaryDialog.RegisterHandler(async context =>
+            context.SetOutput(await new InstallDictionaryDialog { ViewModel = context.Input }.ShowDialog<EmptyMessage?>(this)))
+            .DisposeWith(disposables));
     }
 
     private void OnKeyDown(object? sender, KeyEventArgs e)

@@ -1,6 +1,7 @@
 using System;
 using Avalonia.Input;
 using Ameko.Messages;
+using ReactiveUI;
 using ReactiveUI.Avalonia;
 using ReactiveUI.Primitives;
 using ReactiveUI.Primitives.Disposables;
@@ -9,6 +10,13 @@ namespace Ameko.Views.Dialogs;
 
 public partial class InstallDictionaryDialog : ReactiveWindow<ViewModels.Dialogs.InstallDictionaryDialogViewModel>
 {
+    public InstallDictionaryDialog()
+    {
+        InitializeComponent();
+        KeyDown += InstallDictionaryDialog_OnKeyDown;
+        this.WhenActivated(OnViewModelActivated);
+    }
+
     private void InstallDictionaryDialog_OnKeyDown(object? _, KeyEventArgs e)
     {
         switch (e.Key)

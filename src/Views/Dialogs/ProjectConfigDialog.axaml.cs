@@ -1,17 +1,24 @@
-using System.Reactive;
+using Ameko.Messages;
 using Ameko.ViewModels.Dialogs;
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Input;
 using ReactiveUI;
+using ReactiveUI.Avalonia;
+using ReactiveUI.Primitives;
+using ReactiveUI.Primitives.Disposables;
 
 namespace Ameko.Views.Dialogs;
 
-public partial class ProjectConfigDialog : Window
+public partial class ProjectConfigDialog : ReactiveWindow<ProjectConfigDialogViewModel>
 {
 	public ProjectConfigDialog()
 	{
 		InitializeComponent();
+		KeyDown += TextBox_KeyDown;
+		this.WhenActivated(disposables => ViewModel?.ShowInstallDictionaryDialog.RegisterHandler(async context =>
+			context.SetOutput(await new InstallDictionaryDialog { ViewModel = context.Input }.ShowDialog<EmptyMessage?>(this)))
+			.DisposeWith(disposables));
 	}
 
 	private void TextBox_KeyDown(object? sender, KeyEventArgs e)

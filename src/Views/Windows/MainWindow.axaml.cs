@@ -4,6 +4,8 @@ using Ameko.Views.Dialogs;
 using Avalonia.Input;
 using Avalonia.Platform.Storage;
 using Holo.Configuration;
+using Avalonia;
+using Avalonia.Styling;
 using Avalonia.Threading;
 using ReactiveUI;
 using ReactiveUI.Avalonia;
@@ -129,6 +131,28 @@ public partial class MainWindow : ReactiveWindow<MainWindowViewModel>
             vm.ShowSortDialog.RegisterHandler(async context =>
                 context.SetOutput(await new SortDialog { ViewModel = context.Input }.ShowDialog<EmptyMessage?>(this)))
                 .DisposeWith(disposables);
+
+            vm.ShowProjectConfigDialog.RegisterHandler(async context =>
+            {
+                await new ProjectConfigDialog { ViewModel = context.Input }.ShowDialog(this);
+                context.SetOutput(RxVoid.Default);
+            }).DisposeWith(disposables);
+            vm.ShowConfigDialog.RegisterHandler(async context =>
+            {
+                await new ConfigDialog { ViewModel = context.Input }.ShowDialog(this);
+                context.SetOutput(RxVoid.Default);
+            }).DisposeWith(disposables);
+            vm.Configuration.WhenAnyValue(c => c.Theme).Subscribe(theme => Application.Current!.RequestedThemeVariant =
+                theme switch { Holo.Models.Theme.Light => ThemeVariant.Light, Holo.Models.Theme.Dark => ThemeVariant.Dark, _ => ThemeVariant.Default })
+                .DisposeWith(disposables);
+            var autosave = new DispatcherTimer();
+            autosave.Tick += (_, _) => vm.Autosave();
+            vm.Configuration.WhenAnyValue(c => c.AutosaveEnabled, c => c.AutosaveInterval, (on, seconds) => (on, seconds)).Subscribe(a =>
+            {
+                autosave.Interval = TimeSpan.FromSeconds(Math.Max(1, a.seconds));
+                autosave.IsEnabled = a.on;
+            }).DisposeWith(disposables);
+            new ActionDisposable(autosave.Stop).DisposeWith(disposables);
         });
     }
 
