@@ -43,9 +43,11 @@ public class VideoTests
     {
         var path = Path.Combine(Path.GetDirectoryName(Video.Value)!, name);
         File.Delete(path);
-        using var handler = tab.SaveFrameDialog.RegisterHandler(c => c.SetOutput(path));
+        string? suggested = null;
+        using var handler = tab.SaveFrameDialog.RegisterHandler(c => { suggested = c.Input; c.SetOutput(path); });
         command.Execute(null);
         Ui.PumpUntil(() => File.Exists(path));
+        Assert.Equal(Path.GetDirectoryName(Video.Value), Path.GetDirectoryName(suggested)); // frames go beside the video
         return File.ReadAllBytes(path);
     }
 

@@ -81,14 +81,17 @@ public partial class MediaController : ReactiveObject {
 
 	public double DisplayAngle => RotationalFactor.Angle;
 
-	/// <summary>Indexes the video at <paramref name="path"/> and shows its first frame; false when it holds no readable video.</summary>
-	public async Task<bool> OpenVideoAsync(string path, IProgress<double>? progress = null) {
+	/// <summary>
+	/// Indexes the video at <paramref name="path"/> and shows its first frame, loading its first audio
+	/// track when <paramref name="loadAudio"/>; false when it holds no readable video.
+	/// </summary>
+	public async Task<bool> OpenVideoAsync(string path, IProgress<double>? progress = null, bool loadAudio = true) {
 		CloseVideo();
 		_context = SynchronizationContext.Current;
 		var info = await Task.Run(() => _provider.Index(path, progress));
 		if (info is null || info.FrameCount == 0) return false;
 		VideoInfo = info;
-		_audio.Load(path, 0);
+		_audio.Load(loadAudio ? path : null, 0);
 		this.RaisePropertyChanged(nameof(AudioTrack));
 		SeekTo(0);
 		return true;

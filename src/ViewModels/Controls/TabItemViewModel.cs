@@ -7,6 +7,7 @@ using AssCS;
 using Holo;
 using Holo.Media;
 using Holo.Configuration;
+using Holo.Models;
 using ReactiveUI;
 using ReactiveUI.Primitives;
 
@@ -54,7 +55,7 @@ public partial class TabItemViewModel : ReactiveObject {
 	/// <summary>Puts a PNG image on the system clipboard.</summary>
 	public Interaction<byte[], RxVoid> CopyImageToClipboard { get; } = new();
 
-	/// <summary>Asks where to save a frame, from a suggested file name; gives the path, or null.</summary>
+	/// <summary>Asks where to save a frame, from a suggested path (the folder the configuration names); gives the path, or null.</summary>
 	public Interaction<string, string?> SaveFrameDialog { get; } = new();
 
 	public TabItemViewModel(Workspace workspace, IFileSystem fileSystem) {
@@ -121,7 +122,8 @@ public partial class TabItemViewModel : ReactiveObject {
 		IndexingProgress = 0;
 		IsIndexing = true;
 		try {
-			return await Workspace.MediaController.OpenVideoAsync(path, new Progress<double>(p => IndexingProgress = p));
+			return await Workspace.MediaController.OpenVideoAsync(path, new Progress<double>(p => IndexingProgress = p),
+				Configuration.AutoloadAudioTracks);
 		}
 		finally {
 			IsIndexing = false;
@@ -148,6 +150,9 @@ public partial class TabItemViewModel : ReactiveObject {
 			var media = Workspace.MediaController;
 			var suffix = type switch { FrameType.VideoOnly => "_video", FrameType.SubtitlesOnly => "_subs", _ => "" };
 			var name = $"{Path.GetFileNameWithoutExtension(media.VideoInfo!.Path)}_{media.CurrentFrame}{suffix}.png";
+			var folder = Configuration.SaveFrames == SaveFramesLocation.WithSubtitles && Workspace.SavePath is { } subs
+				? Path.GetDirectoryName(subs) : Path.GetDirectoryName(media.VideoInfo.Path);
+			name = Path.Combine(folder ?? string.Empty, name);
 			if (await SaveFrameDialog.Handle(name) is not { } path) return;
 			FileSystem.File.WriteAllBytes(path, await media.GetFrameAsync(type));
 		}, canExecute);

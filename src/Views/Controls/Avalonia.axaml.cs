@@ -55,9 +55,12 @@ public partial class TabItemVideoArea : ReactiveUserControl<TabItemViewModel>
 
             vm.SaveFrameDialog.RegisterHandler(async context =>
             {
-                var file = await TopLevel.GetTopLevel(this)!.StorageProvider.SaveFilePickerAsync(new FilePickerSaveOptions
+                var storage = TopLevel.GetTopLevel(this)!.StorageProvider;
+                var folder = Path.GetDirectoryName(context.Input);
+                var file = await storage.SaveFilePickerAsync(new FilePickerSaveOptions
                 {
-                    SuggestedFileName = context.Input,
+                    SuggestedFileName = Path.GetFileName(context.Input),
+                    SuggestedStartLocation = string.IsNullOrEmpty(folder) ? null : await storage.TryGetFolderFromPathAsync(folder),
                     DefaultExtension = "png",
                     FileTypeChoices = [FilePickerFileTypes.ImagePng],
                 });
