@@ -55,6 +55,8 @@ public partial class MainWindowViewModel : ReactiveObject {
 	public Interaction<SelectDialogViewModel, EmptyMessage?> ShowSelectDialog { get; } = new();
 	public Interaction<SortDialogViewModel, EmptyMessage?> ShowSortDialog { get; } = new();
 	private SearchDialogViewModel? _search;
+	/// <summary>Shows the subtitle profiler for the selected document.</summary>
+	public Interaction<ProfilerDialogViewModel, RxVoid> ShowProfilerDialog { get; } = new();
 	/// <summary>Asks for a project file to open; gives its path, or null.</summary>
 	public Interaction<RxVoid, string?> OpenProjectDialog { get; } = new();
 
@@ -138,6 +140,10 @@ public partial class MainWindowViewModel : ReactiveObject {
 		SortLinesCommand = ReactiveCommand.CreateFromTask(() =>
 			ShowSortDialog.Handle(new SortDialogViewModel(null, null, FileSystem, ProjectProvider)));
 
+		ProfileSubtitlesCommand = ReactiveCommand.CreateFromTask(async () => {
+			if (SelectedTab?.Workspace is { } ws) await ShowProfilerDialog.Handle(new ProfilerDialogViewModel(null, null, FileSystem, ws));
+		});
+
 		// One line per command: identifier, default key, context, command.
 		Keybinds = new KeybindRegistrar(fileSystem);
 		Keybinds.Register("ameko.file.new", "Ctrl+N", KeybindContext.Global, NewCommand);
@@ -161,6 +167,7 @@ public partial class MainWindowViewModel : ReactiveObject {
 		Keybinds.Register("ameko.edit.search", "Ctrl+F", KeybindContext.Global, SearchCommand);
 		Keybinds.Register("ameko.edit.selectLines", null, KeybindContext.Global, SelectLinesCommand);
 		Keybinds.Register("ameko.subtitle.sortLines", null, KeybindContext.Global, SortLinesCommand);
+		Keybinds.Register("ameko.subtitle.profile", null, KeybindContext.Global, ProfileSubtitlesCommand);
 	}
 
 	/// <summary>Opens the subtitle at <paramref name="path"/> in a new tab, or shows its tab.</summary>
@@ -222,6 +229,7 @@ public partial class MainWindowViewModel : ReactiveObject {
 	public ICommand SearchCommand { get; }
 	public ICommand SelectLinesCommand { get; }
 	public ICommand SortLinesCommand { get; }
+	public ICommand ProfileSubtitlesCommand { get; }
 	public ICommand OpenProjectCommand { get; }
 	public ICommand SaveProjectCommand { get; }
 	public ICommand CloseProjectCommand { get; }

@@ -129,6 +129,11 @@ public partial class MainWindow : ReactiveWindow<MainWindowViewModel>
             vm.ShowSortDialog.RegisterHandler(async context =>
                 context.SetOutput(await new SortDialog { ViewModel = context.Input }.ShowDialog<EmptyMessage?>(this)))
                 .DisposeWith(disposables);
+            vm.ShowProfilerDialog.RegisterHandler(async context =>
+            {
+                await new ProfilerDialog { ViewModel = context.Input }.ShowDialog(this);
+                context.SetOutput(RxVoid.Default);
+            }).DisposeWith(disposables);
         });
     }
 
