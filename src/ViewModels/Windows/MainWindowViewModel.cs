@@ -55,6 +55,8 @@ public partial class MainWindowViewModel : ReactiveObject {
 	public Interaction<SelectDialogViewModel, EmptyMessage?> ShowSelectDialog { get; } = new();
 	public Interaction<SortDialogViewModel, EmptyMessage?> ShowSortDialog { get; } = new();
 	private SearchDialogViewModel? _search;
+	/// <summary>Shows the subtitle profiler for the selected document.</summary>
+	public Interaction<ProfilerDialogViewModel, RxVoid> ShowProfilerDialog { get; } = new();
 	/// <summary>Asks for a project file to open; gives its path, or null.</summary>
 	public Interaction<RxVoid, string?> OpenProjectDialog { get; } = new();
 
@@ -160,6 +162,10 @@ public partial class MainWindowViewModel : ReactiveObject {
 			Configuration.Save(FileSystem);
 		});
 
+		ProfileSubtitlesCommand = ReactiveCommand.CreateFromTask(async () => {
+			if (SelectedTab?.Workspace is { } ws) await ShowProfilerDialog.Handle(new ProfilerDialogViewModel(null, null, FileSystem, ws));
+		});
+
 		// One line per command: identifier, default key, context, command.
 		Keybinds = new KeybindRegistrar(fileSystem);
 		Keybinds.Register("ameko.file.new", "Ctrl+N", KeybindContext.Global, NewCommand);
@@ -187,6 +193,7 @@ public partial class MainWindowViewModel : ReactiveObject {
 		Keybinds.Register("ameko.timing.shiftTimes", "Ctrl+I", KeybindContext.Global, ShiftTimesCommand);
 		Keybinds.Register("ameko.subtitle.projectConfig", null, KeybindContext.Global, ProjectConfigCommand);
 		Keybinds.Register("ameko.app.configuration", null, KeybindContext.Global, ConfigurationCommand);
+		Keybinds.Register("ameko.subtitle.profile", null, KeybindContext.Global, ProfileSubtitlesCommand);
 	}
 
 	/// <summary>Opens the subtitle at <paramref name="path"/> in a new tab, or shows its tab.</summary>
@@ -256,6 +263,7 @@ public partial class MainWindowViewModel : ReactiveObject {
 	public ICommand SortLinesCommand { get; }
 	public ICommand JumpToCommand { get; }
 	public ICommand ShiftTimesCommand { get; }
+	public ICommand ProfileSubtitlesCommand { get; }
 	public ICommand OpenProjectCommand { get; }
 	public ICommand SaveProjectCommand { get; }
 	public ICommand CloseProjectCommand { get; }

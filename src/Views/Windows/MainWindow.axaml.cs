@@ -159,6 +159,11 @@ public partial class MainWindow : ReactiveWindow<MainWindowViewModel>
                 autosave.IsEnabled = a.on;
             }).DisposeWith(disposables);
             new ActionDisposable(autosave.Stop).DisposeWith(disposables);
+            vm.ShowProfilerDialog.RegisterHandler(async context =>
+            {
+                await new ProfilerDialog { ViewModel = context.Input }.ShowDialog(this);
+                context.SetOutput(RxVoid.Default);
+            }).DisposeWith(disposables);
         });
     }
 
