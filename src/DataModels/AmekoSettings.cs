@@ -1,6 +1,7 @@
 using System.IO.Abstractions;
 using System.Text.Json;
 using AssCS;
+using Holo.Configuration;
 
 namespace Ameko.DataModels;
 
@@ -32,8 +33,7 @@ public record AmekoSettings {
 
 	public AmekoSettings Copy() => this with { };
 
-	public static string FilePath =>
-		Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "ameko", "settings.json");
+	public static string FilePath => Path.Combine(GlobalConfiguration.Folder, "settings.json");
 
 	/// <summary>The saved settings, or the defaults when none are saved.</summary>
 	public static AmekoSettings Load(IFileSystem fs) =>

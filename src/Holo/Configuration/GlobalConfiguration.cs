@@ -38,8 +38,10 @@ public partial class GlobalConfiguration : ReactiveObject {
 	/// <summary>Base address of the server the spellcheck dictionaries are downloaded from; null for none.</summary>
 	[Reactive] public partial string? DictionaryServerUrl { get; set; }
 
-	public static string FilePath =>
-		Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "ameko", "configuration.json");
+	/// <summary>The program's folder in the user's config folder: every file it keeps for the user is there.</summary>
+	public static string Folder => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "ameko");
+
+	public static string FilePath => Path.Combine(Folder, "configuration.json");
 
 	private static readonly JsonSerializerOptions Json = new() { WriteIndented = true, PropertyNameCaseInsensitive = true, Converters = { new JsonStringEnumConverter() } };
 
@@ -74,8 +76,7 @@ public static class Dictionaries {
 		new("de_DE", "Deutsch (Deutschland)"), new("es_ES", "Español (España)"),
 	];
 
-	public static string Folder =>
-		Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "ameko", "dictionaries");
+	public static string Folder => Path.Combine(GlobalConfiguration.Folder, "dictionaries");
 
 	private static readonly string[] Extensions = [".aff", ".dic"];
 

@@ -48,8 +48,7 @@ public class KeybindRegistrar {
 	/// <summary>What the file keeps of one keybind.</summary>
 	public record Override(string? Key, KeybindContext? Context, bool IsEnabled);
 
-	public static string FilePath =>
-		Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "ameko", "keybinds.json");
+	public static string FilePath => Path.Combine(GlobalConfiguration.Folder, "keybinds.json");
 
 	/// <summary>Raised after <see cref="Save"/>, so the windows rebuild their shortcuts.</summary>
 	public event Action? Changed;

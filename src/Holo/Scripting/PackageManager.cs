@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 using System.IO.Abstractions;
 using System.Text.Json;
 using System.Text.Json.Serialization;
+using Holo.Configuration;
 using Holo.Scripting.Models;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
@@ -39,7 +40,7 @@ public class PackageManager {
 		_fs = fs;
 		_log = logger ?? NullLogger<PackageManager>.Instance;
 		_http = http ?? SharedClient;
-		var dir = fs.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "ameko");
+		var dir = GlobalConfiguration.Folder;
 		ScriptsFolder = fs.Path.Combine(dir, "scripts");
 		_settingsPath = fs.Path.Combine(dir, "pkgman.json");
 		_installedPath = fs.Path.Combine(dir, "installed.json");
