@@ -142,6 +142,11 @@ public class DocumentTests
         Ui.Pump();
         vm.OpenSubtitle(path);
 
+        vm.SaveSubtitleCommand.Execute(null); // the program's own save is no outside change
+        Thread.Sleep(600);
+        Ui.Pump();
+        Assert.Empty(window.OwnedWindows.OfType<FileModifiedDialog>());
+
         File.WriteAllText(path, Sample.Replace("Third line", "Changed elsewhere"));
         Ui.PumpUntil(() => window.OwnedWindows.OfType<FileModifiedDialog>().Any());
         var dialog = window.OwnedWindows.OfType<FileModifiedDialog>().FirstOrDefault();

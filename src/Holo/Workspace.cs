@@ -73,9 +73,7 @@ public partial class Workspace : ReactiveObject {
 		Knp.Write(Document);
 		var text = Document.ToAss();
 		_knownText = text;
-		if (_watcher is not null) _watcher.EnableRaisingEvents = false; // our own write is no outside change
 		fs.File.WriteAllText(path, text);
-		if (_watcher is not null) _watcher.EnableRaisingEvents = true;
 		var moved = path != SavePath;
 		SavePath = path;
 		IsSaved = true;
@@ -105,9 +103,11 @@ public partial class Workspace : ReactiveObject {
 		try {
 			_watcher = fs.FileSystemWatcher.New(dir, Path.GetFileName(SavePath!));
 			_watcher.NotifyFilter = NotifyFilters.LastWrite | NotifyFilters.Size | NotifyFilters.FileName;
-			// The file is read once the writer is done with it, so a write seen half done is not a change.
-			_watcher.Changed += (_, _) => Task.Delay(250).ContinueWith(_ => CheckForExternalChange(fs));
-			_watcher.Renamed += (_, _) => Task.Delay(250).ContinueWith(_ => CheckForExternalChange(fs));
+			// The file is read once the writer is done with it, so a write seen half done (this program's
+			// own save included) is not taken for a change.
+			void Check() => Task.Delay(250).ContinueWith(_ => CheckForExternalChange(fs));
+			_watcher.Changed += (_, _) => Check();
+			_watcher.Renamed += (_, _) => Check();
 			_watcher.EnableRaisingEvents = true;
 		}
 		catch (Exception e) when (e is NotImplementedException or ArgumentException or IOException) {
