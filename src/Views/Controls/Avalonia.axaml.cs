@@ -67,11 +67,8 @@ public partial class TabItemVideoArea : ReactiveUserControl<TabItemViewModel>
                 context.SetOutput(file?.TryGetLocalPath());
             }).DisposeWith(disposables);
 
-            vm.ShowSelectTrackDialog.RegisterHandler(async context =>
-            {
-                var owner = (Window)TopLevel.GetTopLevel(this)!;
-                context.SetOutput(await new SelectTrackDialog { ViewModel = context.Input }.ShowDialog<SelectTrackMessage?>(owner));
-            }).DisposeWith(disposables);
+            vm.ShowSelectTrackDialog.RegisterDialog(this, input => new SelectTrackDialog { ViewModel = input })
+                .DisposeWith(disposables);
 
             vm.CopyImageToClipboard.RegisterHandler(async context =>
             {

@@ -63,19 +63,10 @@ public partial class TabItemEventsArea : ReactiveUserControl<TabItemViewModel>
                 context.SetOutput(clipboard is null ? null : await clipboard.TryGetTextAsync());
             }).DisposeWith(disposables);
 
-            vm.ShowPasteOverDialog.RegisterHandler(async context =>
-            {
-                var dialog = new PasteOverDialog { ViewModel = context.Input };
-                var owner = TopLevel.GetTopLevel(this) as Window;
-                context.SetOutput(await dialog.ShowDialog<PasteOverDialogClosedMessage?>(owner!));
-            }).DisposeWith(disposables);
-
-            vm.ShowStyleEditorDialog.RegisterHandler(async context =>
-            {
-                var dialog = new StyleEditorDialog { ViewModel = context.Input };
-                var owner = TopLevel.GetTopLevel(this) as Window;
-                context.SetOutput(await dialog.ShowDialog<StyleEditorDialogClosedMessage?>(owner!));
-            }).DisposeWith(disposables);
+            vm.ShowPasteOverDialog.RegisterDialog(this, input => new PasteOverDialog { ViewModel = input })
+                .DisposeWith(disposables);
+            vm.ShowStyleEditorDialog.RegisterDialog(this, input => new StyleEditorDialog { ViewModel = input })
+                .DisposeWith(disposables);
         });
     }
 

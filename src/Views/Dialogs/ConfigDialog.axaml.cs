@@ -17,8 +17,8 @@ public partial class ConfigDialog : ReactiveWindow<ConfigDialogViewModel>
     {
         InitializeComponent();
         KeyDown += OnKeyDown;
-        this.WhenActivated(disposables => ViewModel?.ShowInstallDictionaryDialog.RegisterHandler(async context =>
-            context.SetOutput(await new InstallDictionaryDialog { ViewModel = context.Input }.ShowDialog<EmptyMessage?>(this)))
+        this.WhenActivated(disposables => ViewModel?.ShowInstallDictionaryDialog
+            .RegisterDialog(this, input => new InstallDictionaryDialog { ViewModel = input })
             .DisposeWith(disposables));
     }
 

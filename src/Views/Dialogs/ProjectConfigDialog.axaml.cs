@@ -16,8 +16,8 @@ public partial class ProjectConfigDialog : ReactiveWindow<ProjectConfigDialogVie
 	{
 		InitializeComponent();
 		KeyDown += TextBox_KeyDown;
-		this.WhenActivated(disposables => ViewModel?.ShowInstallDictionaryDialog.RegisterHandler(async context =>
-			context.SetOutput(await new InstallDictionaryDialog { ViewModel = context.Input }.ShowDialog<EmptyMessage?>(this)))
+		this.WhenActivated(disposables => ViewModel?.ShowInstallDictionaryDialog
+			.RegisterDialog(this, input => new InstallDictionaryDialog { ViewModel = input })
 			.DisposeWith(disposables));
 	}
 

@@ -42,11 +42,8 @@ public partial class StyleEditorDialog : ReactiveWindow<StyleEditorDialogViewMod
             .Subscribe(Close)
             .DisposeWith(disposables);
 
-        vm.ShowColorDialog.RegisterHandler(async context =>
-        {
-            var dialog = new ColorDialog { ViewModel = context.Input };
-            context.SetOutput(await dialog.ShowDialog<ColorDialogClosedMessage?>(this));
-        }).DisposeWith(disposables);
+        vm.ShowColorDialog.RegisterDialog(this, input => new ColorDialog { ViewModel = input })
+            .DisposeWith(disposables);
     }
 
     /// <summary>

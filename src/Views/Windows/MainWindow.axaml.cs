@@ -63,11 +63,8 @@ public partial class MainWindow : ReactiveWindow<MainWindowViewModel>
                         .ShowDialog<FileModifiedDialogClosedMessage?>(this));
                 context.SetOutput(message);
             }).DisposeWith(disposables);
-            vm.ShowKeybindsDialog.RegisterHandler(async context =>
-            {
-                await new KeybindsDialog { ViewModel = context.Input }.ShowDialog(this);
-                context.SetOutput(RxVoid.Default);
-            }).DisposeWith(disposables);
+            vm.ShowKeybindsDialog.RegisterDialogUntilClosed(this, input => new KeybindsDialog { ViewModel = input })
+                .DisposeWith(disposables);
 
             Action apply = () => ApplyKeybinds(vm.Keybinds);
             apply();
@@ -90,29 +87,17 @@ public partial class MainWindow : ReactiveWindow<MainWindowViewModel>
                 context.SetOutput(file?.TryGetLocalPath());
             }).DisposeWith(disposables);
 
-            vm.ShowSelectFolderDialog.RegisterHandler(async context =>
-                context.SetOutput(await new SelectFolderDialog { ViewModel = context.Input }.ShowDialog<SelectFolderMessage?>(this))
-            ).DisposeWith(disposables);
+            vm.ShowSelectFolderDialog.RegisterDialog(this, input => new SelectFolderDialog { ViewModel = input })
+                .DisposeWith(disposables);
+            vm.ShowInputDialog.RegisterDialog(this, input => new InputDialog(input.Title, input.Text))
+                .DisposeWith(disposables);
 
-            vm.ShowInputDialog.RegisterHandler(async context =>
-                context.SetOutput(await new InputDialog(context.Input.Title, context.Input.Text).ShowDialog<string?>(this))
-            ).DisposeWith(disposables);
-
-            ViewModel?.ShowPackageManager.RegisterHandler(context =>
-            {
-                new PkgManWindow { DataContext = context.Input }.Show(this);
-                context.SetOutput(RxVoid.Default);
-            }).DisposeWith(disposables);
-            vm.ShowKnpWindow.RegisterHandler(context =>
-            {
-                new KnpWindow { DataContext = context.Input }.Show(this);
-                context.SetOutput(RxVoid.Default);
-            }).DisposeWith(disposables);
-            vm.ShowPlayground.RegisterHandler(context =>
-            {
-                new PlaygroundWindow { DataContext = context.Input }.Show(this);
-                context.SetOutput(RxVoid.Default);
-            }).DisposeWith(disposables);
+            vm.ShowPackageManager.RegisterWindow(this, input => new PkgManWindow { DataContext = input })
+                .DisposeWith(disposables);
+            vm.ShowKnpWindow.RegisterWindow(this, input => new KnpWindow { DataContext = input })
+                .DisposeWith(disposables);
+            vm.ShowPlayground.RegisterWindow(this, input => new PlaygroundWindow { DataContext = input })
+                .DisposeWith(disposables);
 
             vm.ShowSearchDialog.RegisterHandler(context =>
             {
@@ -125,29 +110,16 @@ public partial class MainWindow : ReactiveWindow<MainWindowViewModel>
                 _searchDialog.Activate();
                 context.SetOutput(RxVoid.Default);
             }).DisposeWith(disposables);
-            vm.ShowSelectDialog.RegisterHandler(async context =>
-                context.SetOutput(await new SelectDialog { ViewModel = context.Input }.ShowDialog<EmptyMessage?>(this)))
-                .DisposeWith(disposables);
-            vm.ShowSortDialog.RegisterHandler(async context =>
-                context.SetOutput(await new SortDialog { ViewModel = context.Input }.ShowDialog<EmptyMessage?>(this)))
-                .DisposeWith(disposables);
-            vm.ShowJumpDialog.RegisterHandler(async context =>
-                context.SetOutput(await new JumpDialog { ViewModel = context.Input }.ShowDialog<JumpDialogClosedMessage?>(this)))
-                .DisposeWith(disposables);
-            vm.ShowShiftTimesDialog.RegisterHandler(async context =>
-                context.SetOutput(await new ShiftTimesDialog { ViewModel = context.Input }.ShowDialog<EmptyMessage?>(this)))
+            vm.ShowSelectDialog.RegisterDialog(this, input => new SelectDialog { ViewModel = input }).DisposeWith(disposables);
+            vm.ShowSortDialog.RegisterDialog(this, input => new SortDialog { ViewModel = input }).DisposeWith(disposables);
+            vm.ShowJumpDialog.RegisterDialog(this, input => new JumpDialog { ViewModel = input }).DisposeWith(disposables);
+            vm.ShowShiftTimesDialog.RegisterDialog(this, input => new ShiftTimesDialog { ViewModel = input })
                 .DisposeWith(disposables);
 
-            vm.ShowProjectConfigDialog.RegisterHandler(async context =>
-            {
-                await new ProjectConfigDialog { ViewModel = context.Input }.ShowDialog(this);
-                context.SetOutput(RxVoid.Default);
-            }).DisposeWith(disposables);
-            vm.ShowConfigDialog.RegisterHandler(async context =>
-            {
-                await new ConfigDialog { ViewModel = context.Input }.ShowDialog(this);
-                context.SetOutput(RxVoid.Default);
-            }).DisposeWith(disposables);
+            vm.ShowProjectConfigDialog.RegisterDialogUntilClosed(this, input => new ProjectConfigDialog { ViewModel = input })
+                .DisposeWith(disposables);
+            vm.ShowConfigDialog.RegisterDialogUntilClosed(this, input => new ConfigDialog { ViewModel = input })
+                .DisposeWith(disposables);
             vm.Configuration.WhenAnyValue(c => c.Theme).Subscribe(theme => Application.Current!.RequestedThemeVariant =
                 theme switch { Holo.Models.Theme.Light => ThemeVariant.Light, Holo.Models.Theme.Dark => ThemeVariant.Dark, _ => ThemeVariant.Default })
                 .DisposeWith(disposables);
@@ -159,11 +131,8 @@ public partial class MainWindow : ReactiveWindow<MainWindowViewModel>
                 autosave.IsEnabled = a.on;
             }).DisposeWith(disposables);
             new ActionDisposable(autosave.Stop).DisposeWith(disposables);
-            vm.ShowProfilerDialog.RegisterHandler(async context =>
-            {
-                await new ProfilerDialog { ViewModel = context.Input }.ShowDialog(this);
-                context.SetOutput(RxVoid.Default);
-            }).DisposeWith(disposables);
+            vm.ShowProfilerDialog.RegisterDialogUntilClosed(this, input => new ProfilerDialog { ViewModel = input })
+                .DisposeWith(disposables);
         });
     }
 
