@@ -1,7 +1,4 @@
-using System.Diagnostics;
 using System.IO.Abstractions.TestingHelpers;
-using System.Net;
-using System.Net.Sockets;
 using Ameko.I18N;
 using Ameko.Messages;
 using Ameko.ViewModels.Dialogs;
@@ -25,35 +22,15 @@ namespace Ameko.Tests;
 public sealed class ConfigurationTests : IDisposable
 {
     private readonly MockFileSystem _fs = new();
-    private Process? _server;
+    private StubServer? _server;
 
-    public void Dispose()
-    {
-        _server?.Kill();
-        _server?.WaitForExit();
-    }
+    public void Dispose() => _server?.Dispose();
 
     /// <summary>Serves stubs/dictionaries on a free port and points the configuration at it.</summary>
     private GlobalConfiguration ServeDictionaries()
     {
-        var stubs = AppContext.BaseDirectory;
-        while (!Directory.Exists(Path.Combine(stubs, "stubs", "dictionaries"))) stubs = Path.GetDirectoryName(stubs)!;
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        _server = Process.Start(new ProcessStartInfo("python3", $"-m http.server --bind 127.0.0.1 {port}")
-        {
-            WorkingDirectory = Path.Combine(stubs, "stubs", "dictionaries"), RedirectStandardError = true, RedirectStandardOutput = true,
-        })!;
-        _server.BeginErrorReadLine();
-        _server.BeginOutputReadLine();
-        for (var i = 0; ; i++)
-        {
-            try { new TcpClient("127.0.0.1", port).Dispose(); break; }
-            catch (SocketException) when (i < 100) { Thread.Sleep(100); }
-        }
-        return new GlobalConfiguration { DictionaryServerUrl = $"http://127.0.0.1:{port}" };
+        _server = new StubServer(StubServer.StubFolder("dictionaries"));
+        return new GlobalConfiguration { DictionaryServerUrl = _server.Url };
     }
 
     private static int MarkedCpsCells(Window window) =>

@@ -1,10 +1,8 @@
-using System.Diagnostics;
 using System.IO.Abstractions.TestingHelpers;
-using System.Net;
-using System.Net.Sockets;
 using Ameko.ViewModels.Windows;
 using Ameko.Views.Windows;
 using Avalonia.Headless.XUnit;
+using Holo.Configuration;
 using Holo.Scripting;
 using ReactiveUI.Primitives;
 
@@ -16,45 +14,28 @@ namespace Ameko.Tests;
 public sealed class PackageManagerTests : IDisposable
 {
     private readonly string _served = Directory.CreateTempSubdirectory("pkgrepo").FullName;
-    private readonly Process _server;
+    private readonly StubServer _server;
     private readonly string _root;
     private readonly MockFileSystem _fs = new();
-    private readonly string _dir =
-        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "ameko");
+    private readonly string _dir = GlobalConfiguration.Folder;
 
     public PackageManagerTests()
     {
-        var stubs = AppContext.BaseDirectory;
-        while (!Directory.Exists(Path.Combine(stubs, "stubs", "pkgrepo"))) stubs = Path.GetDirectoryName(stubs)!;
-        foreach (var file in Directory.GetFiles(Path.Combine(stubs, "stubs", "pkgrepo"), "*", SearchOption.AllDirectories))
+        var stubs = StubServer.StubFolder("pkgrepo");
+        foreach (var file in Directory.GetFiles(stubs, "*", SearchOption.AllDirectories))
         {
-            var target = Path.Combine(_served, Path.GetRelativePath(Path.Combine(stubs, "stubs", "pkgrepo"), file));
+            var target = Path.Combine(_served, Path.GetRelativePath(stubs, file));
             Directory.CreateDirectory(Path.GetDirectoryName(target)!);
             File.Copy(file, target);
         }
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        _root = $"http://127.0.0.1:{port}/";
-        _server = Process.Start(new ProcessStartInfo("python3", $"-m http.server --bind 127.0.0.1 {port}")
-        {
-            WorkingDirectory = _served, RedirectStandardError = true, RedirectStandardOutput = true,
-        })!;
-        _server.BeginErrorReadLine();
-        _server.BeginOutputReadLine();
-        for (var i = 0; ; i++)
-        {
-            try { new TcpClient("127.0.0.1", port).Dispose(); break; }
-            catch (SocketException) when (i < 100) { Thread.Sleep(100); }
-        }
+        _server = new StubServer(_served);
+        _root = _server.Url;
         _fs.AddFile(Path.Combine(_dir, "pkgman.json"), $$"""{ "baseRepositoryUrl": "{{_root}}base.json" }""");
     }
 
     public void Dispose()
     {
-        _server.Kill();
-        _server.WaitForExit();
+        _server.Dispose();
         Directory.Delete(_served, true);
     }
 

@@ -45,3 +45,49 @@ public static class Ui
     }
 }
 
+
+/// <summary>
+/// Serves a folder over HTTP on a free port of 127.0.0.1 with python's http.server, as the
+/// stand-in servers under stubs/ are served; stopped on dispose.
+/// </summary>
+public sealed class StubServer : IDisposable
+{
+    private readonly System.Diagnostics.Process _process;
+
+    public StubServer(string folder)
+    {
+        var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        Url = $"http://127.0.0.1:{port}/";
+        _process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("python3", $"-m http.server --bind 127.0.0.1 {port}")
+        {
+            WorkingDirectory = folder, RedirectStandardError = true, RedirectStandardOutput = true,
+        })!;
+        _process.BeginErrorReadLine();
+        _process.BeginOutputReadLine();
+        for (var i = 0; ; i++)
+        {
+            try { new System.Net.Sockets.TcpClient("127.0.0.1", port).Dispose(); break; }
+            catch (System.Net.Sockets.SocketException) when (i < 100) { Thread.Sleep(100); }
+        }
+    }
+
+    /// <summary>The server's address, ending in a slash.</summary>
+    public string Url { get; }
+
+    /// <summary>The folder stubs/<paramref name="name"/> of the checkout.</summary>
+    public static string StubFolder(string name)
+    {
+        var root = AppContext.BaseDirectory;
+        while (!Directory.Exists(Path.Combine(root, "stubs", name))) root = Path.GetDirectoryName(root)!;
+        return Path.Combine(root, "stubs", name);
+    }
+
+    public void Dispose()
+    {
+        _process.Kill();
+        _process.WaitForExit();
+    }
+}

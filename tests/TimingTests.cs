@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.IO.Abstractions;
 using System.IO.Abstractions.TestingHelpers;
 using Ameko.DataModels;
@@ -100,14 +99,9 @@ public class TimingTests
     [AvaloniaFact]
     public void ShiftByFramesAtAFractionalRateAndJumpToFrameOrTime()
     {
-        var dir = Directory.CreateTempSubdirectory("ameko-timing-").FullName;
-        var video = Path.Combine(dir, "v.mkv");
-        using (var ffmpeg = Process.Start("ffmpeg", ["-v", "error", "-y", "-f", "lavfi", "-i",
-            "testsrc=size=64x36:rate=24000/1001:duration=3", "-c:v", "libx264", "-preset", "ultrafast", video]))
-            ffmpeg.WaitForExit();
         var (vm, ws, events) = Open(new FileSystem());
         var media = ws.MediaController;
-        _ = vm.SelectedTab!.OpenVideo(video);
+        _ = vm.SelectedTab!.OpenVideo(VideoTests.Video.Value); // 24000/1001 fps
         Ui.PumpUntil(() => media.IsVideoLoaded && media.RenderedFrame is not null);
 
         // 24 frames at 24000/1001 fps: from each time's frame start to the start of the frame 24 later.
@@ -120,7 +114,6 @@ public class TimingTests
         Jump(vm, d => d.Time.Text = "0:00:01.50");
         Assert.Equal(35, media.CurrentFrame);
         media.CloseVideo();
-        Directory.Delete(dir, true);
     }
 
     [AvaloniaFact]

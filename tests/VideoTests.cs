@@ -15,7 +15,7 @@ namespace Ameko.Tests;
 public class VideoTests
 {
     // Two seconds at 24000/1001 fps (48 frames), 160x90, two audio tracks; made once with ffmpeg.
-    private static readonly Lazy<string> Video = new(() =>
+    internal static readonly Lazy<string> Video = new(() =>
     {
         var dir = Directory.CreateTempSubdirectory("ameko-video-").FullName;
         var path = Path.Combine(dir, "test.mkv");
