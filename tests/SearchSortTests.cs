@@ -84,16 +84,26 @@ public class SearchSortTests
         Assert.Same(events[2], ws.SelectedEvent);
     }
 
-    [Fact]
-    public void SelectChoosesEveryMatchOrNone()
+    [AvaloniaFact]
+    public void SelectChoosesEveryMatchOrNoneAndTheGridOfASecondTabShowsIt()
     {
-        var (vm, fs, events) = Open();
+        var (vm, fs, _) = Open();
+        var window = new Views.Windows.MainWindow { ViewModel = vm };
+        window.Show();
+        Ui.Pump();
+        fs.AddFile("/subs/six.ass", new MockFileData(Five));
+        vm.OpenSubtitle("/subs/six.ass");
+        Ui.Pump();
         var ws = vm.SelectedTab!.Workspace;
+        var events = ws.Document.Events.ToList();
         var select = new SelectDialogViewModel(null, null, fs, vm.ProjectProvider) { Query = "Sign", Filter = SearchFilter.Style };
 
         select.SelectCommand.Execute().Subscribe();
         Assert.Equal([events[1], events[4]], ws.SelectedEventCollection);
         Assert.Same(events[1], ws.SelectedEvent);
+        Ui.Pump();
+        var grid = window.GetVisualDescendants().OfType<DataGrid>().Single(g => g.Name == "EventsGrid");
+        Assert.Equal([events[1], events[4]], grid.SelectedItems.Cast<Event>());
 
         select.Query = "zzz";
         select.SelectCommand.Execute().Subscribe();

@@ -28,58 +28,65 @@ public partial class TabItemVideoArea : ReactiveUserControl<TabItemViewModel>
     {
         InitializeComponent();
 
-        this.WhenActivated(disposables => {
-            var vm = ViewModel;
-            if (vm == null) return;
+        SeekBar.DragStarted += (_, _) => {
+            ViewModel?.Workspace.MediaController.Pause();
+        };
 
-            SeekBar.DragStarted += (_, _) => {
-                vm.Workspace.MediaController.Pause();
-            };
-
-            SeekBar.DragEnded += (_, _) => {
-                if (vm.Workspace.MediaController.IsPaused)
-                {
-                    vm.Workspace.MediaController.Resume();
-                }
-            };
-
-            vm.OpenVideoDialog.RegisterHandler(async context =>
+        SeekBar.DragEnded += (_, _) => {
+            if (ViewModel?.Workspace.MediaController.IsPaused == true)
             {
-                var files = await TopLevel.GetTopLevel(this)!.StorageProvider.OpenFilePickerAsync(new FilePickerOpenOptions
-                {
-                    AllowMultiple = false,
-                    FileTypeFilter = [new FilePickerFileType("Video") { Patterns = ["*.mkv", "*.mp4", "*.webm", "*.avi", "*.mov"] }, FilePickerFileTypes.All],
-                });
-                context.SetOutput(files.Count > 0 ? files[0].TryGetLocalPath() : null);
-            }).DisposeWith(disposables);
+                ViewModel.Workspace.MediaController.Resume();
+            }
+        };
 
-            vm.SaveFrameDialog.RegisterHandler(async context =>
-            {
-                var storage = TopLevel.GetTopLevel(this)!.StorageProvider;
-                var folder = Path.GetDirectoryName(context.Input);
-                var file = await storage.SaveFilePickerAsync(new FilePickerSaveOptions
-                {
-                    SuggestedFileName = Path.GetFileName(context.Input),
-                    SuggestedStartLocation = string.IsNullOrEmpty(folder) ? null : await storage.TryGetFolderFromPathAsync(folder),
-                    DefaultExtension = "png",
-                    FileTypeChoices = [FilePickerFileTypes.ImagePng],
-                });
-                context.SetOutput(file?.TryGetLocalPath());
-            }).DisposeWith(disposables);
-
-            vm.ShowSelectTrackDialog.RegisterDialog(this, input => new SelectTrackDialog { ViewModel = input })
-                .DisposeWith(disposables);
-
-            vm.CopyImageToClipboard.RegisterHandler(async context =>
-            {
-                if (TopLevel.GetTopLevel(this)?.Clipboard is { } clipboard)
-                    await clipboard.SetBitmapAsync(new Bitmap(new MemoryStream(context.Input)));
-                context.SetOutput(RxVoid.Default);
-            }).DisposeWith(disposables);
-
-            new ActionDisposable(() => { }).DisposeWith(disposables);
-            return;
+        this.WhenActivated(activation => {
+            var wiring = new SwapDisposable().DisposeWith(activation);
+            this.WhenAnyValue(x => x.ViewModel)
+                .Subscribe(vm => wiring.Disposable = vm is null ? null : Wire(vm))
+                .DisposeWith(activation);
         });
+    }
+
+    /// <summary>Serves the requests of <paramref name="vm"/>, the tab shown now; undone when another tab is shown.</summary>
+    private MultipleDisposable Wire(TabItemViewModel vm)
+    {
+        var disposables = new MultipleDisposable();
+        vm.OpenVideoDialog.RegisterHandler(async context =>
+        {
+            var files = await TopLevel.GetTopLevel(this)!.StorageProvider.OpenFilePickerAsync(new FilePickerOpenOptions
+            {
+                AllowMultiple = false,
+                FileTypeFilter = [new FilePickerFileType("Video") { Patterns = ["*.mkv", "*.mp4", "*.webm", "*.avi", "*.mov"] }, FilePickerFileTypes.All],
+            });
+            context.SetOutput(files.Count > 0 ? files[0].TryGetLocalPath() : null);
+        }).DisposeWith(disposables);
+
+        vm.SaveFrameDialog.RegisterHandler(async context =>
+        {
+            var storage = TopLevel.GetTopLevel(this)!.StorageProvider;
+            var folder = Path.GetDirectoryName(context.Input);
+            var file = await storage.SaveFilePickerAsync(new FilePickerSaveOptions
+            {
+                SuggestedFileName = Path.GetFileName(context.Input),
+                SuggestedStartLocation = string.IsNullOrEmpty(folder) ? null : await storage.TryGetFolderFromPathAsync(folder),
+                DefaultExtension = "png",
+                FileTypeChoices = [FilePickerFileTypes.ImagePng],
+            });
+            context.SetOutput(file?.TryGetLocalPath());
+        }).DisposeWith(disposables);
+
+        vm.ShowSelectTrackDialog.RegisterDialog(this, input => new SelectTrackDialog { ViewModel = input })
+            .DisposeWith(disposables);
+
+        vm.CopyImageToClipboard.RegisterHandler(async context =>
+        {
+            if (TopLevel.GetTopLevel(this)?.Clipboard is { } clipboard)
+                await clipboard.SetBitmapAsync(new Bitmap(new MemoryStream(context.Input)));
+            context.SetOutput(RxVoid.Default);
+        }).DisposeWith(disposables);
+
+        new ActionDisposable(() => { }).DisposeWith(disposables);
+        return disposables;
     }
 
     private void VideoTarget_OnPointerWheelChanged(object sender, PointerWheelEventArgs e)
