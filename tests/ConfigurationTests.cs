@@ -63,6 +63,9 @@ public sealed class ConfigurationTests : IDisposable
         vm.ProjectConfigCommand.Execute(null);
         Ui.Pump();
         Assert.Equal(1, MarkedCpsCells(window));
+        vm.SelectedTab!.Workspace.Document.Events[0].Start.Text = "0:00:00.00"; // as the grid's Start cell sets it: 8 CPS
+        Ui.Pump();
+        Assert.Equal(0, MarkedCpsCells(window));
 
         vm.SaveProjectDialog.RegisterHandler(c => c.SetOutput("/p/p.aproj"));
         vm.SaveProjectCommand.Execute(null);

@@ -1,4 +1,6 @@
+using System.ComponentModel;
 using System.Globalization;
+using System.Runtime.CompilerServices;
 
 namespace AssCS;
 
@@ -19,20 +21,37 @@ public sealed class Event : BindableBase
     private string _effect = string.Empty;
     private string _text = string.Empty;
 
-    public Event(int id) => Id = id;
+    public Event(int id)
+    {
+        Id = id;
+        _start.PropertyChanged += OnTimeChanged;
+        _end.PropertyChanged += OnTimeChanged;
+    }
 
     /// <summary>Unique within its document.</summary>
     public int Id { get; }
 
     public bool IsComment { get => _isComment; set => SetField(ref _isComment, value); }
     public int Layer { get => _layer; set => SetField(ref _layer, value); }
-    public Time Start { get => _start; set { SetField(ref _start, value); OnPropertyChanged(nameof(Cps)); } }
-    public Time End { get => _end; set { SetField(ref _end, value); OnPropertyChanged(nameof(Cps)); } }
+    public Time Start { get => _start; set => SetTime(ref _start, value); }
+    public Time End { get => _end; set => SetTime(ref _end, value); }
     public string Style { get => _style; set => SetField(ref _style, value); }
     public string Actor { get => _actor; set => SetField(ref _actor, value); }
     public Margins Margins { get => _margins; set => SetField(ref _margins, value); }
     public string Effect { get => _effect; set => SetField(ref _effect, value); }
     public string Text { get => _text; set { SetField(ref _text, value); OnPropertyChanged(nameof(Cps)); } }
+
+    /// <summary>Takes a new time and follows edits to it in place (the grid sets <see cref="Time.Text"/>).</summary>
+    private void SetTime(ref Time field, Time value, [CallerMemberName] string? name = null)
+    {
+        field.PropertyChanged -= OnTimeChanged;
+        value.PropertyChanged += OnTimeChanged;
+        field = value;
+        OnPropertyChanged(name);
+        OnPropertyChanged(nameof(Cps));
+    }
+
+    private void OnTimeChanged(object? sender, PropertyChangedEventArgs e) => OnPropertyChanged(nameof(Cps));
 
     /// <summary>Characters per second, whitespace and punctuation not counted.</summary>
     public int Cps => GetCps(false, false);
