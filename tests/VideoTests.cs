@@ -29,7 +29,7 @@ public class VideoTests
 
     private static TabItemViewModel OpenTab()
     {
-        var doc = Document.Parse(DocumentTests.Sample.Replace("Dialogue: 0,0:00:01.00,0:00:03.50", "Dialogue: 0,0:00:00.48,0:00:01.50"));
+        var doc = Document.Parse(DocumentTests.Sample.Replace("Dialogue: 0,0:00:01.00,0:00:03.50", "Dialogue: 0,0:00:00.50,0:00:01.50"));
         var tab = new TabItemViewModel(new Workspace(doc, 1), new FileSystem());
         tab.OpenVideoDialog.RegisterHandler(c => c.SetOutput(Video.Value));
         tab.OpenVideoCommand.Execute(null);
@@ -104,7 +104,7 @@ public class VideoTests
         tab.Workspace.SetSelection(events[2], [events[2]]);
         Assert.Equal(47, media.CurrentFrame);
 
-        // 0.48 s falls inside frame 11 (0.459-0.501 s); the event first shows on frame 12.
+        // 0.50 s falls inside frame 11 (0.459-0.5005 s); the event first shows on frame 12.
         tab.Workspace.SetSelection(events[0], [events[0]]);
         Assert.Equal(12, media.CurrentFrame);
 
@@ -158,8 +158,9 @@ public class VideoTests
         Assert.All([full, video, subs], png => Assert.Equal(0x89504E47u, (uint)(png[0] << 24 | png[1] << 16 | png[2] << 8 | png[3])));
         Assert.NotEqual(full, video);
 
-        // Frame 11 starts at 0.459 s (counted from the video's first frame), before the event's 0.48 s:
-        // it is the video alone and the subtitles layer is empty.
+        // Frame 12, the event's first, holds it on the subtitles layer too. Frame 11 starts at 0.459 s
+        // (counted from the video's first frame), before the event's 0.50 s: it is the video alone and
+        // the subtitles layer is empty.
         tab.Workspace.MediaController.SeekTo(11);
         Assert.Equal(Save(tab, tab.SaveFrameCommand, "full2.png"), Save(tab, tab.SaveFrameVideoOnlyCommand, "video2.png"));
         Assert.True(Save(tab, tab.SaveFrameSubsOnlyCommand, "subs2.png").Length < subs.Length);

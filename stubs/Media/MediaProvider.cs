@@ -66,7 +66,7 @@ public sealed class MediaProvider {
 			var seek = Math.Max(0, _start + time - 0.5 * info.RateDenominator / info.RateNumerator);
 			List<string> args = ["-v", "error"];
 			args.AddRange(type == FrameType.SubtitlesOnly
-				? ["-f", "lavfi", "-i", $"color=c=black@0:s={info.Width}x{info.Height},format=rgba"]
+				? ["-f", "lavfi", "-i", $"color=c=black@0:s={info.Width}x{info.Height}:r=1000,format=rgba"]
 				: ["-ss", seek.ToString(CultureInfo.InvariantCulture), "-i", info.Path]);
 			var filter = $"setpts=PTS-STARTPTS+{time.ToString(CultureInfo.InvariantCulture)}/TB";
 			if (type != FrameType.VideoOnly)
