@@ -24,5 +24,5 @@ public record DocumentCommandPaletteResult(string Key, string Name, int Id) : Co
     /// Equality uses Id alone, ignoring Key and Name.
     /// </summary>
     public virtual bool Equals(DocumentCommandPaletteResult? other) => Id == other?.Id;
-    public override int GetHashCode() => Key.GetHashCode();
+    public override int GetHashCode() => Id.GetHashCode();
 }

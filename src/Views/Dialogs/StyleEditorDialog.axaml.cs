@@ -467,6 +467,7 @@ public partial class StyleEditorDialog : ReactiveWindow<StyleEditorDialogViewMod
         {
             FormatString = "0.00",
             Increment = 0.10m,
+            AllowDecimal = true,
             Minimum = 0m,
         };
         Grid.SetColumn(thicknessBox, 1);
@@ -487,6 +488,7 @@ public partial class StyleEditorDialog : ReactiveWindow<StyleEditorDialogViewMod
         {
             FormatString = "0.00",
             Increment = 0.10m,
+            AllowDecimal = true,
             Minimum = 0m,
         };
         Grid.SetColumn(shadowBox, 3);
