@@ -98,7 +98,6 @@ public class DocumentTests
         Assert.Equal(1_500, Time.Parse("1.5").TotalMilliseconds);
         Assert.Equal("0:00:01.24", Time.FromMilliseconds(1_235).ToString());
         Assert.False(Time.TryParse("1:xx:00.00", out _));
-        Assert.Equal(0, (Time.FromSeconds(1) - Time.FromSeconds(2)).TotalMilliseconds);
     }
 
     [AvaloniaFact]

@@ -19,6 +19,4 @@ public sealed class Margins : BindableBase
     public int Left { get => _left; set => SetField(ref _left, value); }
     public int Right { get => _right; set => SetField(ref _right, value); }
     public int Vertical { get => _vertical; set => SetField(ref _vertical, value); }
-
-    public Margins Clone() => new(Left, Right, Vertical);
 }

@@ -5,7 +5,7 @@ namespace AssCS;
 /// <summary>
 /// A point in time of a subtitle, in milliseconds. ASS writes it as <c>h:mm:ss.cc</c>.
 /// </summary>
-public sealed class Time : BindableBase, IComparable<Time>, IEquatable<Time>
+public sealed class Time : BindableBase, IEquatable<Time>
 {
     private long _totalMilliseconds;
 
@@ -73,9 +73,7 @@ public sealed class Time : BindableBase, IComparable<Time>, IEquatable<Time>
     }
 
     public static Time operator +(Time a, Time b) => FromMilliseconds(a.TotalMilliseconds + b.TotalMilliseconds);
-    public static Time operator -(Time a, Time b) => FromMilliseconds(a.TotalMilliseconds - b.TotalMilliseconds);
 
-    public int CompareTo(Time? other) => TotalMilliseconds.CompareTo(other?.TotalMilliseconds ?? 0);
     public bool Equals(Time? other) => other is not null && other.TotalMilliseconds == TotalMilliseconds;
     public override bool Equals(object? obj) => Equals(obj as Time);
     public override int GetHashCode() => TotalMilliseconds.GetHashCode();
