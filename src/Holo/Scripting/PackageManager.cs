@@ -22,8 +22,7 @@ public class PackageManager {
 	};
 
 	private readonly IFileSystem _fs;
-	private readonly ILogger _log;
-	private readonly HttpClient _http;
+	private readonly ILogger _log = NullLogger<PackageManager>.Instance;
 	private readonly string _settingsPath;
 	private readonly string _installedPath;
 	private readonly Settings _settings;
@@ -36,10 +35,8 @@ public class PackageManager {
 		public List<string> Repositories { get; set; } = [];
 	}
 
-	public PackageManager(IFileSystem fs, ILogger<PackageManager>? logger = null, HttpClient? http = null) {
+	public PackageManager(IFileSystem fs) {
 		_fs = fs;
-		_log = logger ?? NullLogger<PackageManager>.Instance;
-		_http = http ?? SharedClient;
 		var dir = GlobalConfiguration.Folder;
 		ScriptsFolder = fs.Path.Combine(dir, "scripts");
 		_settingsPath = fs.Path.Combine(dir, "pkgman.json");
@@ -116,7 +113,7 @@ public class PackageManager {
 		var files = new List<(Package Package, byte[] Data)>();
 		foreach (var p in wanted) {
 			try {
-				files.Add((p, await _http.GetByteArrayAsync(p.Url)));
+				files.Add((p, await SharedClient.GetByteArrayAsync(p.Url)));
 			}
 			catch (Exception e) {
 				_log.LogWarning(e, "Download of {Package} from {Url} failed", p.QualifiedName, p.Url);
@@ -195,7 +192,7 @@ public class PackageManager {
 		if (!seen.Add(url)) return false;
 		Repository? repo;
 		try {
-			repo = JsonSerializer.Deserialize<Repository>(await _http.GetStringAsync(url), Json);
+			repo = JsonSerializer.Deserialize<Repository>(await SharedClient.GetStringAsync(url), Json);
 		}
 		catch (Exception e) {
 			_log.LogWarning(e, "Repository {Url} could not be loaded", url);
