@@ -1,4 +1,3 @@
-using System.Resources;
 using Ameko.I18N;
 
 namespace Ameko.Localisation;
@@ -7,11 +6,9 @@ namespace Ameko.Localisation;
 /// Looks up English text by its string-table key.
 /// </summary>
 public static class LocalisationExtensions {
-	private static readonly ResourceManager[] Tables = [Resources.ResourceManager];
-
 	/// <summary>The text of <paramref name="key"/>, or the key itself when no table holds it.</summary>
 	public static string ToLoc(this string key) =>
-		Tables.Select(t => t.GetString(key)).FirstOrDefault(s => s is not null) ?? key;
+		Resources.ResourceManager.GetString(key) ?? key;
 }
 
 /// <summary>
