@@ -112,7 +112,7 @@ public class KeybindsTests
         Assert.Equal(EditableKeybind.UnboundFormat, first.Key);
 
         d.ResetCommand.Execute(null);
-        Assert.All(d.Keybinds, k => Assert.Equal((k.DefaultKey, k.DefaultContext, true, false), (k.Key, k.Context, k.IsEnabled, k.IsOverridden)));
+        Assert.All(d.Keybinds, k => Assert.Equal((k.DefaultKey, false), (k.Key, k.IsOverridden)));
     }
 
     [AvaloniaFact]

@@ -16,7 +16,6 @@ namespace Ameko.ViewModels.Dialogs;
 public partial class KeybindsDialogViewModel : TestableContentDialogViewModel {
 	public RangeObservableCollection<EditableKeybind> Keybinds { get; } = [];
 	public KeybindRegistrar Registrar { get; }
-	[Reactive] public partial EditableKeybind? SelectedKeybind { get; set; }
 
 	/// <summary>
 	/// Constructor solely for the purpose of xaml designer.
@@ -29,19 +28,17 @@ public partial class KeybindsDialogViewModel : TestableContentDialogViewModel {
 		Registrar = registrar ?? new KeybindRegistrar(FileSystem);
 		Keybinds.AddRange(Registrar.Keybinds.Select(k => new EditableKeybind(k)));
 
-		// The row's keybind (the button's parameter), else the selected one, becomes unbound.
+		// The row's keybind (the button's parameter) becomes unbound.
 		DeleteCommand = ReactiveCommand.Create<EditableKeybind?>(
-			k => { if ((k ?? SelectedKeybind) is { } entry) entry.Key = EditableKeybind.UnboundFormat; });
+			k => { if (k is { } entry) entry.Key = EditableKeybind.UnboundFormat; });
 		// Clearing the override puts the row's keybind back on its default key.
 		ClearCommand = ReactiveCommand.Create<EditableKeybind?>(k => {
-			if ((k ?? SelectedKeybind) is { } entry)
+			if (k is { } entry)
 				entry.Key = entry.DefaultKey;
 		});
 		ResetCommand = ReactiveCommand.Create(() => {
-			foreach (EditableKeybind entry in Keybinds) {
+			foreach (EditableKeybind entry in Keybinds)
 				entry.Key = entry.DefaultKey;
-				(entry.Context, entry.IsEnabled) = (entry.DefaultContext, true);
-			}
 		});
 		// Save runs before true is returned, so an exception from Save propagates through the
 		// command and no true result is emitted.
