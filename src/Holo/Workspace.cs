@@ -86,7 +86,7 @@ public partial class Workspace : ReactiveObject {
 	/// <see cref="FileModifiedExternally"/> then, and takes the new text as known so one change is
 	/// reported once.
 	/// </summary>
-	public bool CheckForExternalChange(IFileSystem fs) {
+	private bool CheckForExternalChange(IFileSystem fs) {
 		if (SavePath is null || !fs.File.Exists(SavePath)) return false;
 		string text;
 		try { text = fs.File.ReadAllText(SavePath); }
@@ -111,7 +111,7 @@ public partial class Workspace : ReactiveObject {
 			_watcher.EnableRaisingEvents = true;
 		}
 		catch (Exception e) when (e is NotImplementedException or ArgumentException or IOException) {
-			_watcher = null; // a file system without watchers: changes are found by CheckForExternalChange alone
+			_watcher = null; // a file system without watchers: changes made outside this program go unnoticed
 		}
 	}
 }
