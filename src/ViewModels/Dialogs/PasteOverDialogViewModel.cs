@@ -69,7 +69,7 @@ public partial class PasteOverDialogViewModel : TestableContentDialogViewModel {
 						MarginVertical = Effect = false;
 			}
 		);
-		// Times preset turns on only start and end time plus the ASS-content flag; every other
+		// Times preset turns on only start and end time plus AreFieldsEnabled; every other
 		// field is cleared so the result is exactly this set.
 		SelectTimesCommand = ReactiveCommand.Create(
 			() => {
@@ -78,7 +78,7 @@ public partial class PasteOverDialogViewModel : TestableContentDialogViewModel {
 					MarginVertical = Effect = false;
 			}
 		);
-		// Text preset keeps the ASS-content flag on alongside Text, matching the times preset; all
+		// Text preset keeps AreFieldsEnabled on alongside Text, matching the times preset; all
 		// remaining fields are switched off.
 		SelectTextCommand = ReactiveCommand.Create(
 			() => {
