@@ -88,7 +88,7 @@ public class KnpPlaygroundTests
         Assert.Contains("line 1", play.Output);
 
         play.ResetCommand.Execute(null);
-        Assert.Equal(PlaygroundWindowViewModel.StartText, play.Document.Text);
+        Assert.Empty(play.Document.Text);
         window.Close();
     }
 

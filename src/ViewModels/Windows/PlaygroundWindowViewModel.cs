@@ -14,15 +14,13 @@ namespace Ameko.ViewModels.Windows;
 /// value it ended with, or its error, shown as output.
 /// </summary>
 public partial class PlaygroundWindowViewModel : ReactiveObject {
-	public const string StartText = "// JavaScript playground: console.log prints to the output below.\nconsole.log(\"Hello\");\n1 + 2;\n";
-
-	public TextDocument Document { get; } = new(StartText);
+	public TextDocument Document { get; } = new();
 
 	[Reactive] public partial string Output { get; set; } = string.Empty;
 	[Reactive] public partial bool IsRunning { get; set; }
 
 	public PlaygroundWindowViewModel() {
-		ResetCommand = ReactiveCommand.Create(() => { Document.Text = StartText; });
+		ResetCommand = ReactiveCommand.Create(() => { Document.Text = string.Empty; });
 		ExecuteCommand = ReactiveCommand.CreateFromTask(async () => {
 			var code = Document.Text;
 			IsRunning = true;
