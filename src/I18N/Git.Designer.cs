@@ -88,6 +88,12 @@ namespace Ameko.I18N {
             }
         }
         
+        public static string Git_Error_NoIdentity {
+            get {
+                return ResourceManager.GetString("Git_Error_NoIdentity", resourceCulture);
+            }
+        }
+        
         public static string Git_NotInRepo {
             get {
                 return ResourceManager.GetString("Git_NotInRepo", resourceCulture);

@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Windows.Input;
+using Ameko.I18N;
 using Holo;
 using LibGit2Sharp;
 using ReactiveUI;
@@ -67,9 +68,9 @@ public partial class GitToolboxViewModel : ReactiveObject {
 		provider.WhenAnyValue(x => x.Current.SavePath).Subscribe(_ => Refresh());
 	}
 
-	/// <summary>Who commits: git's configured identity, else a local one.</summary>
+	/// <summary>Who commits: git's configured identity; without one, the git error the notice shows.</summary>
 	private static Signature Me(Repository r) =>
-		r.Config.BuildSignature(DateTimeOffset.Now) ?? new Signature("Ameko", "ameko@localhost", DateTimeOffset.Now);
+		r.Config.BuildSignature(DateTimeOffset.Now) ?? throw new LibGit2SharpException(Git.Git_Error_NoIdentity);
 
 	/// <summary>Runs <paramref name="action"/> on the repository, then shows its new state; a git error shows as the notice.</summary>
 	private void Run(Action<Repository> action) {
