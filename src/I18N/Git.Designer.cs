@@ -52,6 +52,24 @@ namespace Ameko.I18N {
             }
         }
         
+        public static string Git_Button_Commit_ToolTip {
+            get {
+                return ResourceManager.GetString("Git_Button_Commit_ToolTip", resourceCulture);
+            }
+        }
+        
+        public static string Git_Button_Commit_ToolTip_NoMessage {
+            get {
+                return ResourceManager.GetString("Git_Button_Commit_ToolTip_NoMessage", resourceCulture);
+            }
+        }
+        
+        public static string Git_Button_Commit_ToolTip_NothingStaged {
+            get {
+                return ResourceManager.GetString("Git_Button_Commit_ToolTip_NothingStaged", resourceCulture);
+            }
+        }
+        
         public static string Git_Button_Pull_ToolTip {
             get {
                 return ResourceManager.GetString("Git_Button_Pull_ToolTip", resourceCulture);
@@ -85,6 +103,12 @@ namespace Ameko.I18N {
         public static string Git_CommitBox_Watermark {
             get {
                 return ResourceManager.GetString("Git_CommitBox_Watermark", resourceCulture);
+            }
+        }
+        
+        public static string Git_CommitLog_Notice {
+            get {
+                return ResourceManager.GetString("Git_CommitLog_Notice", resourceCulture);
             }
         }
         

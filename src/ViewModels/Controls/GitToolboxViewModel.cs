@@ -46,7 +46,7 @@ public partial class GitToolboxViewModel : ReactiveObject {
 		_provider = provider;
 		_canCommitHelper = this.WhenAnyValue(x => x.StagedNonempty, x => x.Commit_Message, (s, m) => s && !string.IsNullOrWhiteSpace(m))
 			.ToProperty(this, x => x.CanCommit);
-		this.WhenAnyValue(x => x.StagedNonempty, x => x.Commit_Message, (s, m) => !s ? "Stage a file first" : string.IsNullOrWhiteSpace(m) ? "Write a commit message" : $"Commit {staged_files.Count} file(s)")
+		this.WhenAnyValue(x => x.StagedNonempty, x => x.Commit_Message, (s, m) => !s ? Git.Git_Button_Commit_ToolTip_NothingStaged : string.IsNullOrWhiteSpace(m) ? Git.Git_Button_Commit_ToolTip_NoMessage : string.Format(Git.Git_Button_Commit_ToolTip, staged_files.Count))
 			.Subscribe(t => CommitToolTip = t);
 
 		RefreshRepo = ReactiveCommand.Create(Refresh);
@@ -93,7 +93,7 @@ public partial class GitToolboxViewModel : ReactiveObject {
 		unstaged_files.Clear();
 		UndoSnapshots.Clear();
 		PotentialOwnershipIssue = false;
-		AmekoCommitLogNotice = "Recent commits (marked: made with Ameko)";
+		AmekoCommitLogNotice = Git.Git_CommitLog_Notice;
 		try {
 			using var repo = Open();
 			IsInRepo = repo is not null;
