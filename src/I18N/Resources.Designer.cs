@@ -1313,5 +1313,86 @@ namespace Ameko.I18N {
                 return ResourceManager.GetString("Menu_Profile_Subtitles", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Subtitle Profiler.
+        /// </summary>
+        public static string Ameko_Profiler_Title {
+            get {
+                return ResourceManager.GetString("Ameko_Profiler_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Whole script.
+        /// </summary>
+        public static string Ameko_Profiler_Target_Script {
+            get {
+                return ResourceManager.GetString("Ameko_Profiler_Target_Script", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Selection.
+        /// </summary>
+        public static string Ameko_Profiler_Target_Selection {
+            get {
+                return ResourceManager.GetString("Ameko_Profiler_Target_Selection", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Current line.
+        /// </summary>
+        public static string Ameko_Profiler_Target_Line {
+            get {
+                return ResourceManager.GetString("Ameko_Profiler_Target_Line", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Override viewport size.
+        /// </summary>
+        public static string Ameko_Profiler_OverrideViewportSize {
+            get {
+                return ResourceManager.GetString("Ameko_Profiler_OverrideViewportSize", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Start.
+        /// </summary>
+        public static string Ameko_Profiler_Button_Start {
+            get {
+                return ResourceManager.GetString("Ameko_Profiler_Button_Start", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Export.
+        /// </summary>
+        public static string Ameko_Profiler_Button_Export {
+            get {
+                return ResourceManager.GetString("Ameko_Profiler_Button_Export", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Total:.
+        /// </summary>
+        public static string Ameko_Profiler_Total {
+            get {
+                return ResourceManager.GetString("Ameko_Profiler_Total", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to {0} ms.
+        /// </summary>
+        public static string Ameko_Profiler_Milliseconds {
+            get {
+                return ResourceManager.GetString("Ameko_Profiler_Milliseconds", resourceCulture);
+            }
+        }
     }
 }
