@@ -1394,5 +1394,23 @@ namespace Ameko.I18N {
                 return ResourceManager.GetString("Ameko_Profiler_Milliseconds", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to OK.
+        /// </summary>
+        public static string InputDialog_Button_Ok {
+            get {
+                return ResourceManager.GetString("InputDialog_Button_Ok", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to New folder.
+        /// </summary>
+        public static string ProjectExplorer_CreateFolder_DefaultName {
+            get {
+                return ResourceManager.GetString("ProjectExplorer_CreateFolder_DefaultName", resourceCulture);
+            }
+        }
     }
 }

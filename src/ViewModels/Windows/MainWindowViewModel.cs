@@ -129,7 +129,7 @@ public partial class MainWindowViewModel : ReactiveObject {
 		});
 		RemoveDocumentCommand = ReactiveCommand.Create<int>(id => ProjectProvider.Current.RemoveItem(id));
 		CreateDirectoryCommand = ReactiveCommand.CreateFromTask<int>(async id => {
-			var name = await ShowInputDialog.Handle((Resources.ProjectExplorer_ContextMenu_CreateFolder_Folder, "New folder"));
+			var name = await ShowInputDialog.Handle((Resources.ProjectExplorer_ContextMenu_CreateFolder_Folder, Resources.ProjectExplorer_CreateFolder_DefaultName));
 			if (!string.IsNullOrWhiteSpace(name)) ProjectProvider.Current.AddDirectory(id, name.Trim());
 		});
 		PackageManagerCommand = ReactiveCommand.CreateFromTask(async () => {

@@ -16,7 +16,7 @@ public class InputDialog : Window {
         CanResize = false;
         WindowStartupLocation = WindowStartupLocation.CenterOwner;
         var box = new TextBox { Name = "InputBox", Text = text };
-        var ok = new Button { Content = "OK", IsDefault = true, HorizontalAlignment = HorizontalAlignment.Right };
+        var ok = new Button { Content = I18N.Resources.InputDialog_Button_Ok, IsDefault = true, HorizontalAlignment = HorizontalAlignment.Right };
         ok.Click += (_, _) => Close(box.Text);
         KeyDown += (_, e) => { if (e.Key == Key.Escape) Close(null); };
         Content = new StackPanel { Margin = new(8), Spacing = 8, Children = { box, ok } };
