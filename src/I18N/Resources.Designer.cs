@@ -1412,5 +1412,23 @@ namespace Ameko.I18N {
                 return ResourceManager.GetString("ProjectExplorer_CreateFolder_DefaultName", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ASS subtitles.
+        /// </summary>
+        public static string FilePicker_FileType_Subtitles {
+            get {
+                return ResourceManager.GetString("FilePicker_FileType_Subtitles", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Ameko projects.
+        /// </summary>
+        public static string FilePicker_FileType_Projects {
+            get {
+                return ResourceManager.GetString("FilePicker_FileType_Projects", resourceCulture);
+            }
+        }
     }
 }

@@ -16,8 +16,8 @@ namespace Ameko.Views.Windows;
 
 public partial class MainWindow : ReactiveWindow<MainWindowViewModel>
 {
-    private static readonly FilePickerFileType AssFiles = new("ASS subtitles") { Patterns = ["*.ass"] };
-    private static readonly FilePickerFileType ProjectFiles = new("Ameko projects") { Patterns = ["*.aproj"] };
+    private static readonly FilePickerFileType AssFiles = new(I18N.Resources.FilePicker_FileType_Subtitles) { Patterns = ["*.ass"] };
+    private static readonly FilePickerFileType ProjectFiles = new(I18N.Resources.FilePicker_FileType_Projects) { Patterns = ["*.aproj"] };
 
     private SearchDialog? _searchDialog;
 
