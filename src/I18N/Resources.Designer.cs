@@ -1313,5 +1313,122 @@ namespace Ameko.I18N {
                 return ResourceManager.GetString("Menu_Profile_Subtitles", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Subtitle Profiler.
+        /// </summary>
+        public static string Ameko_Profiler_Title {
+            get {
+                return ResourceManager.GetString("Ameko_Profiler_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Whole script.
+        /// </summary>
+        public static string Ameko_Profiler_Target_Script {
+            get {
+                return ResourceManager.GetString("Ameko_Profiler_Target_Script", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Selection.
+        /// </summary>
+        public static string Ameko_Profiler_Target_Selection {
+            get {
+                return ResourceManager.GetString("Ameko_Profiler_Target_Selection", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Current line.
+        /// </summary>
+        public static string Ameko_Profiler_Target_Line {
+            get {
+                return ResourceManager.GetString("Ameko_Profiler_Target_Line", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Override viewport size.
+        /// </summary>
+        public static string Ameko_Profiler_OverrideViewportSize {
+            get {
+                return ResourceManager.GetString("Ameko_Profiler_OverrideViewportSize", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Start.
+        /// </summary>
+        public static string Ameko_Profiler_Button_Start {
+            get {
+                return ResourceManager.GetString("Ameko_Profiler_Button_Start", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Export.
+        /// </summary>
+        public static string Ameko_Profiler_Button_Export {
+            get {
+                return ResourceManager.GetString("Ameko_Profiler_Button_Export", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Total:.
+        /// </summary>
+        public static string Ameko_Profiler_Total {
+            get {
+                return ResourceManager.GetString("Ameko_Profiler_Total", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to {0} ms.
+        /// </summary>
+        public static string Ameko_Profiler_Milliseconds {
+            get {
+                return ResourceManager.GetString("Ameko_Profiler_Milliseconds", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to OK.
+        /// </summary>
+        public static string InputDialog_Button_Ok {
+            get {
+                return ResourceManager.GetString("InputDialog_Button_Ok", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to New folder.
+        /// </summary>
+        public static string ProjectExplorer_CreateFolder_DefaultName {
+            get {
+                return ResourceManager.GetString("ProjectExplorer_CreateFolder_DefaultName", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ASS subtitles.
+        /// </summary>
+        public static string FilePicker_FileType_Subtitles {
+            get {
+                return ResourceManager.GetString("FilePicker_FileType_Subtitles", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Ameko projects.
+        /// </summary>
+        public static string FilePicker_FileType_Projects {
+            get {
+                return ResourceManager.GetString("FilePicker_FileType_Projects", resourceCulture);
+            }
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Windows.Input;
+using Ameko.I18N;
 using Holo;
 using LibGit2Sharp;
 using ReactiveUI;
@@ -45,7 +46,7 @@ public partial class GitToolboxViewModel : ReactiveObject {
 		_provider = provider;
 		_canCommitHelper = this.WhenAnyValue(x => x.StagedNonempty, x => x.Commit_Message, (s, m) => s && !string.IsNullOrWhiteSpace(m))
 			.ToProperty(this, x => x.CanCommit);
-		this.WhenAnyValue(x => x.StagedNonempty, x => x.Commit_Message, (s, m) => !s ? "Stage a file first" : string.IsNullOrWhiteSpace(m) ? "Write a commit message" : $"Commit {staged_files.Count} file(s)")
+		this.WhenAnyValue(x => x.StagedNonempty, x => x.Commit_Message, (s, m) => !s ? Git.Git_Button_Commit_ToolTip_NothingStaged : string.IsNullOrWhiteSpace(m) ? Git.Git_Button_Commit_ToolTip_NoMessage : string.Format(Git.Git_Button_Commit_ToolTip, staged_files.Count))
 			.Subscribe(t => CommitToolTip = t);
 
 		RefreshRepo = ReactiveCommand.Create(Refresh);
@@ -67,9 +68,9 @@ public partial class GitToolboxViewModel : ReactiveObject {
 		provider.WhenAnyValue(x => x.Current.SavePath).Subscribe(_ => Refresh());
 	}
 
-	/// <summary>Who commits: git's configured identity, else a local one.</summary>
+	/// <summary>Who commits: git's configured identity; without one, the git error the notice shows.</summary>
 	private static Signature Me(Repository r) =>
-		r.Config.BuildSignature(DateTimeOffset.Now) ?? new Signature("Ameko", "ameko@localhost", DateTimeOffset.Now);
+		r.Config.BuildSignature(DateTimeOffset.Now) ?? throw new LibGit2SharpException(Git.Git_Error_NoIdentity);
 
 	/// <summary>Runs <paramref name="action"/> on the repository, then shows its new state; a git error shows as the notice.</summary>
 	private void Run(Action<Repository> action) {
@@ -92,7 +93,7 @@ public partial class GitToolboxViewModel : ReactiveObject {
 		unstaged_files.Clear();
 		UndoSnapshots.Clear();
 		PotentialOwnershipIssue = false;
-		AmekoCommitLogNotice = "Recent commits (marked: made with Ameko)";
+		AmekoCommitLogNotice = Git.Git_CommitLog_Notice;
 		try {
 			using var repo = Open();
 			IsInRepo = repo is not null;
