@@ -39,12 +39,7 @@ public partial class TabItemVideoArea : ReactiveUserControl<TabItemViewModel>
             }
         };
 
-        this.WhenActivated(activation => {
-            var wiring = new SwapDisposable().DisposeWith(activation);
-            this.WhenAnyValue(x => x.ViewModel)
-                .Subscribe(vm => wiring.Disposable = vm is null ? null : Wire(vm))
-                .DisposeWith(activation);
-        });
+        this.FollowViewModel(Wire);
     }
 
     /// <summary>Serves the requests of <paramref name="vm"/>, the tab shown now; undone when another tab is shown.</summary>

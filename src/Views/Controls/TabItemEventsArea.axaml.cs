@@ -29,13 +29,7 @@ public partial class TabItemEventsArea : ReactiveUserControl<TabItemViewModel>
         EventsGrid.SelectionChanged += (_, _) => PushSelection();
         EventsGrid.CellEditEnded += (_, _) => ViewModel?.Workspace.Commit();
 
-        this.WhenActivated(activation =>
-        {
-            var wiring = new SwapDisposable().DisposeWith(activation);
-            this.WhenAnyValue(x => x.ViewModel)
-                .Subscribe(vm => wiring.Disposable = vm is null ? null : Wire(vm))
-                .DisposeWith(activation);
-        });
+        this.FollowViewModel(Wire);
     }
 
     /// <summary>Follows the workspace of <paramref name="vm"/>, the tab shown now; undone when another tab is shown.</summary>
