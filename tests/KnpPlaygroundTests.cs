@@ -77,10 +77,10 @@ public class KnpPlaygroundTests
         Ui.Pump();
         var play = (PlaygroundWindowViewModel)OpenOwned<PlaygroundWindow>(window, vm.PlaygroundCommand).DataContext!;
 
-        play.Document.Text = "console.log(1 + 2)";
+        play.Document.Text = "console.log(1 + 2); [1, 2, 3].map(x => x * 2)";
         play.ExecuteCommand.Execute(null);
         Ui.PumpUntil(() => play.Output != "" && !play.IsRunning);
-        Assert.Equal("3", play.Output.Trim());
+        Assert.Equal(["3", "=> 2,4,6"], play.Output.TrimEnd().Split(Environment.NewLine));
 
         play.Document.Text = "let x = ;";
         play.ExecuteCommand.Execute(null);

@@ -58,18 +58,6 @@ namespace Ameko.I18N {
             }
         }
         
-        public static string Git_Button_Commit_ToolTip_NoMessage {
-            get {
-                return ResourceManager.GetString("Git_Button_Commit_ToolTip_NoMessage", resourceCulture);
-            }
-        }
-        
-        public static string Git_Button_Commit_ToolTip_NothingStaged {
-            get {
-                return ResourceManager.GetString("Git_Button_Commit_ToolTip_NothingStaged", resourceCulture);
-            }
-        }
-        
         public static string Git_Button_Pull_ToolTip {
             get {
                 return ResourceManager.GetString("Git_Button_Pull_ToolTip", resourceCulture);

@@ -46,8 +46,6 @@ public partial class GitToolboxViewModel : ReactiveObject {
 		_provider = provider;
 		_canCommitHelper = this.WhenAnyValue(x => x.StagedNonempty, x => x.Commit_Message, (s, m) => s && !string.IsNullOrWhiteSpace(m))
 			.ToProperty(this, x => x.CanCommit);
-		this.WhenAnyValue(x => x.StagedNonempty, x => x.Commit_Message, (s, m) => !s ? Git.Git_Button_Commit_ToolTip_NothingStaged : string.IsNullOrWhiteSpace(m) ? Git.Git_Button_Commit_ToolTip_NoMessage : string.Format(Git.Git_Button_Commit_ToolTip, staged_files.Count))
-			.Subscribe(t => CommitToolTip = t);
 
 		RefreshRepo = ReactiveCommand.Create(Refresh);
 		StageFileCommand = ReactiveCommand.Create<GitFile>(f => Run(r => Commands.Stage(r, f.Path)));
@@ -116,6 +114,7 @@ public partial class GitToolboxViewModel : ReactiveObject {
 		}
 		finally {
 			StagedNonempty = staged_files.Count > 0;
+			CommitToolTip = string.Format(Git.Git_Button_Commit_ToolTip, staged_files.Count);
 			HasChangesNotStaged = unstaged_files.Count > 0;
 			HasChanges = StagedNonempty || HasChangesNotStaged;
 		}

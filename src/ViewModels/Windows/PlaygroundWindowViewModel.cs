@@ -35,13 +35,13 @@ public partial class PlaygroundWindowViewModel : ReactiveObject {
 		var engine = new Engine();
 		var console = new JsObject(engine);
 		console.Set("log", new ClrFunction(engine, "log", (_, args) => {
-			output.AppendLine(string.Join(' ', args.Select(a => a.ToString())));
+			output.AppendLine(string.Join(' ', args.Select(TypeConverter.ToString)));
 			return JsValue.Undefined;
 		}));
 		engine.SetValue("console", console);
 		try {
 			var result = engine.Evaluate(code);
-			if (!result.IsUndefined()) output.AppendLine("=> " + result);
+			if (!result.IsUndefined()) output.AppendLine("=> " + TypeConverter.ToString(result));
 		}
 		catch (JavaScriptException e) {
 			output.AppendLine($"Error (line {e.Location.Start.Line}): {e.Message}");
