@@ -3,7 +3,11 @@ using System.IO.Abstractions;
 using System.Windows.Input;
 using Ameko.Messages;
 using Ameko.ViewModels.Controls;
+using Ameko.Views.Controls;
 using AssCS;
+using Avalonia.Controls;
+using Avalonia.Controls.Primitives;
+using Avalonia.Input;
 using Avalonia.Headless.XUnit;
 using Holo;
 using Holo.Media;
@@ -69,14 +73,19 @@ public class VideoTests
         Ui.PumpUntil(() => media.CurrentFrame > 16);
         Assert.True(media.CurrentFrame > 16);
 
-        media.Pause();
+        // Dragging the seek bar pauses the tab the shared video area shows now, and ending the drag resumes it.
+        var area = new TabItemVideoArea { ViewModel = new TabItemViewModel(new Workspace(new Document(), 2), new FileSystem()) };
+        new Window { Content = area }.Show();
+        area.ViewModel = tab;
+        var seekBar = area.FindControl<SeekSlider>("SeekBar")!;
+        seekBar.RaiseEvent(new VectorEventArgs { RoutedEvent = Thumb.DragStartedEvent });
         Assert.True(media.IsPaused);
         Assert.False(media.IsVideoPlaying);
         var paused = media.CurrentFrame;
         Thread.Sleep(200);
         Ui.Pump();
         Assert.Equal(paused, media.CurrentFrame);
-        media.Resume();
+        seekBar.RaiseEvent(new VectorEventArgs { RoutedEvent = Thumb.DragCompletedEvent });
         Assert.True(media.IsVideoPlaying);
         tab.PlayPauseCommand.Execute(null);
         Assert.False(media.IsVideoPlaying);
