@@ -15,13 +15,13 @@ public partial class ProjectConfigDialog : ReactiveWindow<ProjectConfigDialogVie
 	public ProjectConfigDialog()
 	{
 		InitializeComponent();
-		KeyDown += TextBox_KeyDown;
+		KeyDown += ProjectConfigDialog_KeyDown;
 		this.WhenActivated(disposables => ViewModel?.ShowInstallDictionaryDialog
 			.RegisterDialog(this, input => new InstallDictionaryDialog { ViewModel = input })
 			.DisposeWith(disposables));
 	}
 
-	private void TextBox_KeyDown(object? sender, KeyEventArgs e)
+	private void ProjectConfigDialog_KeyDown(object? sender, KeyEventArgs e)
 	{
 		switch (e.Key)
 		{

@@ -14,7 +14,7 @@ public partial class SelectFolderDialog : ReactiveWindow<SelectFolderDialogViewM
     {
         InitializeComponent();
         KeyDown += OnKeyDown;
-        this.WhenActivated(BeforeActivation);
+        this.WhenActivated(OnActivated);
     }
 
     private void OnKeyDown(object? sender, KeyEventArgs e)
@@ -29,7 +29,7 @@ public partial class SelectFolderDialog : ReactiveWindow<SelectFolderDialogViewM
         }
     }
         
-    private void BeforeActivation(MultipleDisposable disposables)
+    private void OnActivated(MultipleDisposable disposables)
     {
         this.SelectButton.Focus();
         this.ViewModel?.SelectFolderCommand.Subscribe(this.Close).DisposeWith(disposables);

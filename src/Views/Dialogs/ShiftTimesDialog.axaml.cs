@@ -17,11 +17,11 @@ public partial class ShiftTimesDialog : ReactiveWindow<ShiftTimesDialogViewModel
     public ShiftTimesDialog()
     {
         AvaloniaXamlLoader.Load(this);
-        AddHandler(KeyUpEvent, KeyUp);
+        AddHandler(KeyUpEvent, ShiftTimesDialog_KeyUp);
         this.WhenActivated(VmReady);
     }
 
-    private void KeyUp(object? sender, KeyEventArgs e)
+    private void ShiftTimesDialog_KeyUp(object? sender, KeyEventArgs e)
     {
         if (e.Key is Key.Escape || e.Key is Key.W && (e.KeyModifiers.HasFlag(KeyModifiers.Control) || e.KeyModifiers.HasFlag(KeyModifiers.Meta)))
         {
