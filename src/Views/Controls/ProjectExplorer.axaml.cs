@@ -23,6 +23,6 @@ public partial class ProjectExplorer : ReactiveUserControl<MainWindowViewModel>
         if (textBlock.DataContext == null)
             return;
 
-        ViewModel?.TryLoadReferenced(((textBlock.DataContext) as DocumentItem)!.Id);
+        ViewModel?.TryLoadReferenced(((DocumentItem)textBlock.DataContext).Id);
     }
 }

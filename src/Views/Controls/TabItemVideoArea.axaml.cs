@@ -80,7 +80,6 @@ public partial class TabItemVideoArea : ReactiveUserControl<TabItemViewModel>
             context.SetOutput(RxVoid.Default);
         }).DisposeWith(disposables);
 
-        new ActionDisposable(() => { }).DisposeWith(disposables);
         return disposables;
     }
 

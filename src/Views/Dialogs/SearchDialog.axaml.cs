@@ -45,7 +45,5 @@ public partial class SearchDialog : ReactiveWindow<SearchDialogViewModel>
         QueryBox.SelectionStart = 0;
         QueryBox.SelectionEnd = QueryBox.Text.Length;
         QueryBox.Focus();
-
-        new ActionDisposable(() => { }).DisposeWith(disposables);
     }
 }

@@ -24,7 +24,7 @@ public partial class SelectTrackDialog : ReactiveWindow<SelectTrackDialogViewMod
             if (ViewModel is not { } viewModel)
                 return;
 
-            _ = viewModel.SelectTrackCommand
+            viewModel.SelectTrackCommand
                 .Subscribe(Close)
                 .DisposeWith(disposables);
         });

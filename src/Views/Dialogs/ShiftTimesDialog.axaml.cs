@@ -36,6 +36,6 @@ public partial class ShiftTimesDialog : ReactiveWindow<ShiftTimesDialogViewModel
             return;
         }
 
-        ViewModel.ConfirmCommand.Subscribe(Close)!.DisposeWith(disposables);
+        ViewModel.ConfirmCommand.Subscribe(Close).DisposeWith(disposables);
     }
 }
