@@ -44,7 +44,7 @@ public partial class ProfilerDialogViewModel : TestableContentDialogViewModel {
 	[Reactive] public partial bool IsProcessing { get; set; }
 
 	/// <summary>
-	/// Currnet profiling result, or null if no profiling has been done
+	/// Current profiling result, or null if no profiling has been done
 	/// </summary>
 	[Reactive] public partial ProfileResult? Result { get; set; }
 
@@ -62,12 +62,12 @@ public partial class ProfilerDialogViewModel : TestableContentDialogViewModel {
 	[Reactive] public partial bool OverrideViewportSize { get; set; }
 
 	/// <summary>
-	/// Number in px defining width of the videor viewport
+	/// Number in px defining width of the video viewport
 	/// </summary>
 	[Reactive] public partial int ViewportWidth { get; set; }
 
 	/// <summary>
-	/// Number in px defining height of the videor viewport
+	/// Number in px defining height of the video viewport
 	/// </summary>
 	[Reactive] public partial int ViewportHeight { get; set; }
 
